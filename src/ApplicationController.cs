@@ -70,6 +70,7 @@ public class ApplicationController : MonoBehaviour
 			}
 			SaveManager.User.IsLanguageSet = true;
 			SaveManager.User.Language= systemISOLanguage;
+			SaveManager.Save();
 		}
 		
 		// Applied every launch so a language chosen earlier overrides the device setting.

@@ -60,6 +60,7 @@ public class CalibrationView : MonoBehaviour, IEventListener
 		foreach (var currentLine in lines)
 		{
 			var script = currentLine.GetComponentInChildren<VectorBase>();
+			script.GetLine().textureScale = SaveManager.User.textureScale;
 		}
 	}
 
@@ -71,6 +72,7 @@ public class CalibrationView : MonoBehaviour, IEventListener
 		foreach (var currentLine in lines)
 		{
 			var script = currentLine.GetComponentInChildren<VectorBase>();
+			script.GetLine().textureScale = SaveManager.User.textureScale;
 		}
 	}
 

@@ -158,8 +158,6 @@ public class GameController : MonoBehaviour, IEventListener
 				level.Locked = false;
 				SaveManager.User.UpdateLevel(level, true);
 				GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Skipped:Level:" + level.Number.ToString("D3"), 1);
-				// HandleAftermath returns void, not IEnumerator, so it is not a valid coroutine
-				// target when started by name here.
 				StartCoroutine("HandleAftermath");
 				eventData.Add("name", "LevelSkipped");
 				eventData.Add("levelNumber", level.Number);

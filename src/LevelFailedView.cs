@@ -123,8 +123,8 @@ public class LevelFailedView : MonoBehaviour, IEventListener
                                     {
                                         GameStateManager.Instance.State = GameState.FINISHING;
                                         
-                                        var evt = new SkippedLevelEvent();
-                                        EventManager.instance.TriggerEvent(evt);
+                                        var skippedEvent = new SkippedLevelEvent();
+                                        EventManager.instance.TriggerEvent(skippedEvent);
                                         
                                         _modal.Hide(true);
                                         
@@ -147,6 +147,7 @@ public class LevelFailedView : MonoBehaviour, IEventListener
 
         EventManager.instance.AddListener(this, "FacebookEvent");
         EventManager.instance.AddListener(this, "WatchVideoEvent");
+        EventManager.instance.AddListener(this, "PurchaseEvent");
 
         UpdateFacebookView();
     }

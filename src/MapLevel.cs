@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 
-public enum MapLevelState { Default, Open, Done}
+public enum MapLevelState { Default, Open, Done, LOCKED, UNLOCKED, CURRENT, BONUS_PLAYABLE, BONUS_DONE, BONUS_LOCKED}
 
 /// <summary>
 /// Serializable so it is saved inside User's Levels list.

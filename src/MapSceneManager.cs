@@ -49,6 +49,7 @@ public class MapSceneManager : MonoBehaviour, IEventListener
 		_particles = GameObject.FindGameObjectsWithTag("Particles");
 		_fbConnectViewObject = GameObject.Find("FacebookConnectView").GetComponent<BaseModalView>();
 		_fbViewObject = GameObject.Find("FacebookView").GetComponent<BaseModalView>();
+		_gameFinishedViewObject = GameObject.Find("GameFinishedView").GetComponent<BaseModalView>();
 
 		// Views are matched to levels by their GameObject name ("MapLevel" or "MapLevelBonus" plus
 		// a three-digit number), so scene object names must follow that pattern.
@@ -113,6 +114,7 @@ public class MapSceneManager : MonoBehaviour, IEventListener
 		IOSNotificationController.Instance.CancelAllLocalNotifications();
 		IOSNotificationController.Instance.ApplicationIconBadgeNumber(0);
 		IOSNotificationController.Instance.RequestNotificationSettings();
+		SaveManager.User.PushActivated = true;
 	}
 
 	private void ShowRateMePopUp ()
@@ -259,6 +261,7 @@ public class MapSceneManager : MonoBehaviour, IEventListener
 		{
 			SaveManager.User.HasSeenGameFinishedView = true;
 			SaveManager.Save();
+			_gameFinishedViewObject.Show(true);
 		}
 		else if (SaveManager.User.NeedsFacebook && SaveManager.User.LevelsCompleted == 1 && !FacebookManager.IsLoggedIn)
 		{
@@ -642,10 +645,7 @@ public class MapSceneManager : MonoBehaviour, IEventListener
 		{
 			if (friend.Level > 0)
 			{
-				// friend.Level is used directly as an index into the view list, whose order comes
-				// from FindObjectsOfType and is not by level number. Level 0 and below are
-				// ignored.
-				_levelViews[friend.Level].SetFriend(friend);
+				_levelViews.Where(x => x.name == "MapLevel" + friend.Level.ToString("D3")).ToList().ForEach(x => x.SetFriend(friend));
 			}
 		}
 	}

@@ -47,7 +47,7 @@ public class VectorBase : MonoBehaviour {
 	protected float lineWidth = 3;
 	protected float dashedLineWidth = 6;
 	protected float previewLineWidth = 3;
-	protected float textureScale = 3;
+	protected float textureScale { get { return SaveManager.User.textureScale; } }
 
 	private Color32 defaultOrEmptyColor = new Color32(137, 137, 137, 255);
 	private Color32 lockedColor = new Color32(137, 137, 137, 153);

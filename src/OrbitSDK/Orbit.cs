@@ -106,7 +106,7 @@ namespace OrbitSDK {
 			// Held weakly: if the delegate is collected, GetUserCallback returns null and another
 			// view may open.
 			_weakUserCallback = new WeakReference(callback);
-			Orbit_Wrapper.ShowOrbit(callback);
+			Orbit_Wrapper.ShowOrbit(ShowOrbitCallback);
 		}
 
 		static WeakReference _weakUserCallback = null;

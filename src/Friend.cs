@@ -1,0 +1,7 @@
+/// <summary>
+/// A signed-in player's friend and the level they have reached.
+/// </summary>
+public class Friend {
+	public string Name;
+	public int Level;
+}

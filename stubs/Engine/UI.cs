@@ -1,0 +1,104 @@
+// Stand-in for the Unity engine: the UI components and UnityEvent, which draw nothing but keep their values and call their listeners.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events {
+	public delegate void UnityAction();
+
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	public abstract class UnityEventBase {
+		protected List<Delegate> calls = new List<Delegate>();
+
+		internal UnityEventBase Copy(Converter<Delegate, Delegate> map) {
+			var copy = (UnityEventBase)MemberwiseClone();
+			copy.calls = calls.ConvertAll(map);
+			return copy;
+		}
+	}
+
+	public class UnityEvent : UnityEventBase {
+		public void AddListener(UnityAction call) {
+			calls.Add(call);
+		}
+
+		public void Invoke() {
+			foreach (UnityAction call in calls.ToArray()) call();
+		}
+	}
+
+	public class UnityEvent<T0> : UnityEventBase {
+		public void AddListener(UnityAction<T0> call) {
+			calls.Add(call);
+		}
+
+		public void Invoke(T0 arg0) {
+			foreach (UnityAction<T0> call in calls.ToArray()) call(arg0);
+		}
+	}
+}
+
+namespace UnityEngine.UI {
+	using UnityEngine.Events;
+
+	[RequireComponent(typeof(RectTransform))]
+	public class Graphic : MonoBehaviour {
+		public Color color = Color.white;
+
+		public RectTransform rectTransform { get { return transform as RectTransform; } }
+	}
+
+	public class Text : Graphic {
+		public string text = "";
+		public int fontSize = 14;
+	}
+
+	public class Image : Graphic {
+		public Sprite sprite;
+	}
+
+	public class Selectable : MonoBehaviour {
+		[SerializeField] Image targetImage;
+
+		/// <summary>The Image it tints: the one set, else the one on its object.</summary>
+		public Image image {
+			get { return targetImage != null ? targetImage : GetComponent<Image>(); }
+			set { targetImage = value; }
+		}
+	}
+
+	/// <summary>The host clicks it with onClick.Invoke().</summary>
+	public class Button : Selectable {
+		public class ButtonClickedEvent : UnityEvent {
+		}
+
+		public ButtonClickedEvent onClick = new ButtonClickedEvent();
+	}
+
+	public class Slider : Selectable {
+		float current;
+
+		public float minValue;
+		public float maxValue = 1;
+		public float value { get { return current; } set { current = Mathf.Clamp(value, minValue, maxValue); } }
+	}
+
+	public class ScrollRect : MonoBehaviour {
+		public class ScrollRectEvent : UnityEvent<Vector2> {
+		}
+
+		float vertical;
+
+		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+
+		/// <summary>Setting a new value calls onValueChanged.</summary>
+		public float verticalNormalizedPosition {
+			get { return vertical; }
+			set {
+				if (vertical == value) return;
+				vertical = value;
+				onValueChanged.Invoke(new Vector2(0, value));
+			}
+		}
+	}
+}
