@@ -24,7 +24,7 @@ public static class Levels {
 		});
 	}
 
-	static Transform Root(string id, int sphereCount, int seconds, int spheresToComplete) {
+	public static Transform Root(string id, int sphereCount, int seconds, int spheresToComplete) {
 		GameObject root = new GameObject(id);
 		root.tag = "Level";
 		Level level = root.AddComponent<Level>();
@@ -37,7 +37,7 @@ public static class Levels {
 	/// <summary>
 	/// An orbit: its Spline, the ring the finger touches, the CROSS, a drop area and a checkpoint.
 	/// </summary>
-	static void Orbit(Transform level, string name, SplineType type, ShapeDirection direction, float size, float speed) {
+	public static void Orbit(Transform level, string name, SplineType type, ShapeDirection direction, float size, float speed) {
 		GameObject orbit = new GameObject(name);
 		orbit.tag = "Orbital";
 		orbit.transform.parent = level;

@@ -78,6 +78,7 @@ public static class Scenes {
 		view.FriendName = Label(view.FriendMarker, "Name");
 		view.FriendMarker.SetActive(false);
 		view.UnlockView = unlockView;
+		node.GetComponent<Button>().onClick.AddListener(view.ShowLevelStartView);
 	}
 
 	static UnlockLevelView UnlockView() {

@@ -826,7 +826,7 @@ public class GameController : MonoBehaviour, IEventListener
 				}
 			}
 		}
-		else if(go.tag.StartsWith("Orbital") && SequencedDropAllowed(go.GetInstanceID()))
+		else if(go.tag.StartsWith("Orbital") && SequencedDropAllowed(go.transform.parent.gameObject.GetInstanceID()))
 		{
 			Logger.Info("Touched orbital.");
 			Spline spline = go.GetComponentInParent<Spline>();

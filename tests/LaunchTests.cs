@@ -1,0 +1,93 @@
+using System.Globalization;
+using SmartLocalization;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class LaunchTests : World {
+	[Fact]
+	public void PlayingLevel1FromTheMapCompletesItWithThreeStars() {
+		Launch();
+		Play("click MapSceneManager MapSceneManager.OpenMap @Map", "wait 1",
+			"click TutorialView TutorialView.OnAnimationEvent TutorialBasicEnd",
+			"click TutorialView TutorialView.OnAnimationEvent TutorialScrubEnd", "wait 1",
+			"click Map/ScrollView/Content/MapLevel001 MapLevelView.ShowLevelStartView", "wait 3",
+			"tap Level1/Orbit1/Ring", "wait 0.5", "tap Level1/Orbit2/Ring", "wait 8");
+		Assert.Equal(3, SaveManager.User.GetLevel("Level1").Stars);
+		Assert.Equal(3, SaveManager.User.Coins);
+	}
+
+	[Fact]
+	public void LaunchStartsTheManagersAndTheMapTheSoundButtonsMuteAndBackOnTheMapQuits() {
+		Launch();
+		foreach(string name in new[] { "_ApplicationController", "SaveManager", "GameStateManager", "PurchaseManager", "NativeManager",
+			"AchievementManager", "EveryplayManager", "InputManager", "FacebookManager", "LanguageManager" })
+			Assert.NotNull(GameObject.Find(name));
+		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.True(Saves.Read().IsLanguageSet);
+		Assert.Equal(SaveManager.User.Language, LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+		Play("click _ApplicationController ApplicationController.StopMusic", "click _ApplicationController ApplicationController.StopSFX");
+		Assert.False(SaveManager.User.PlayMusic);
+		Assert.False(SaveManager.User.PlaySound);
+		Assert.Contains("SoundManager: music muted", Log);
+		Assert.Contains("SoundManager: sound effects muted", Log);
+		Play("click _ApplicationController ApplicationController.StartMusic Map", "click _ApplicationController ApplicationController.StartSFX");
+		Assert.True(SaveManager.User.PlayMusic);
+		Assert.True(SaveManager.User.PlaySound);
+		Assert.Contains("SoundManager: music on", Log);
+		Assert.False(Engine.QuitCalled);
+		Play("key Escape");
+		Assert.True(Engine.QuitCalled);
+	}
+
+	[Fact]
+	public void BackInTheGameGoesToTheMapWithoutQuitting() {
+		Saves.Write(user => user.NeedsTutorial = false);
+		Launch();
+		GameStateManager.Instance.Level = "Level1";
+		Play("load Game", "wait 1");
+		Assert.NotNull(GameObject.Find("Level1"));
+		Play("key Escape", "wait 1");
+		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.False(Engine.QuitCalled);
+		Assert.False(SaveManager.User.ShowStartView);
+	}
+
+	[Fact]
+	public void TheSavedLanguageWinsThenASupportedDeviceLanguageThenEnglish() {
+		CultureInfo device = CultureInfo.CurrentUICulture;
+		try {
+			// Saved and supported: applied, whatever the device says.
+			CultureInfo.CurrentUICulture = new CultureInfo("en-US");
+			Saves.Write(user => { user.IsLanguageSet = true; user.Language = "de"; });
+			Launch();
+			Assert.Equal("de", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+			Assert.Equal("Spielen", Find<Text>("StartView/PlayButton/Text").text);
+
+			// None saved: the device's language when there is a file for it, saved at once.
+			Saves.Restart();
+			CultureInfo.CurrentUICulture = new CultureInfo("de-DE");
+			Saves.Write(user => { });
+			Launch();
+			Assert.Equal("de", Saves.Read().Language);
+			Assert.Equal("de", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+
+			// An unsupported device language: English.
+			Saves.Restart();
+			CultureInfo.CurrentUICulture = new CultureInfo("fr-FR");
+			Saves.Write(user => { });
+			Launch();
+			Assert.Equal("en", Saves.Read().Language);
+			Assert.Equal("Play", Find<Text>("StartView/PlayButton/Text").text);
+
+			// A saved language without a file leaves the one loaded.
+			Saves.Restart();
+			Saves.Write(user => { user.IsLanguageSet = true; user.Language = "xx"; });
+			Launch();
+			Assert.Equal("en", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+			Assert.Equal("Play", Find<Text>("StartView/PlayButton/Text").text);
+		} finally {
+			CultureInfo.CurrentUICulture = device;
+		}
+	}
+}
