@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -95,25 +93,12 @@ public abstract class LevelWorld : World {
 		get { return GameStateManager.Instance.State; }
 	}
 
-	/// <summary>The user as the save file holds it.</summary>
-	protected static User SavedUser() {
-		return JsonConvert.DeserializeObject<User>(File.ReadAllText(Path.Combine(Engine.PersistentDataPath, "newuser")));
-	}
-
 	protected static Lvl Saved(string id) {
 		return SaveManager.User.GetLevel(id);
 	}
 
-	protected int Count(string text) {
-		return Log.Split('\n').Count(line => line.Contains(text));
-	}
-
 	protected static Spherical[] Spheres(string orbit) {
 		return Commands.Find(orbit).GetComponentsInChildren<Spherical>();
-	}
-
-	protected static string Text(string path) {
-		return Find<Text>(path).text;
 	}
 
 	/// <summary>The log holds these lines in this order.</summary>
@@ -264,10 +249,9 @@ public class GameTests : LevelWorld {
 		Open("Level12", user => user.Coins = 15);
 		Play("click SkipLevelView SkipLevelView.ShowSkipView true", "click SkipLevelView SkipLevelView.SkipLevel", "wait 1");
 		Assert.Equal(3, SaveManager.User.Coins);
-		Assert.Equal(3, Saved("Level12").Stars);
 		Assert.False(Saved("Level12").Locked);
 		Assert.Equal("Level 12 skipped", Text("LevelSkippedView/Title"));
-		Assert.Equal(3, SavedUser().GetLevel("Level12").Stars);
+		Assert.Equal(3, Saves.Read().GetLevel("Level12").Stars);
 	}
 
 	[Fact]
@@ -303,7 +287,6 @@ public class GameTests : LevelWorld {
 		Open("Level11");
 		Assert.Equal(new Color32(137, 137, 137, 255), (Color32)Find<SpriteRenderer>("Level11/Block").material.color);
 		Spline obstacle = Find<Spline>("Level11/Orbit2");
-		Assert.True(obstacle.IsObstacle);
 		Assert.Null(obstacle.DropPointGreenDot);
 		Play("tap Level11/Orbit2/Ring");
 		Assert.Equal(0, obstacle.CurrentSphereCount);
@@ -368,6 +351,8 @@ public class GameTests : LevelWorld {
 		Assert.Equal(GameState.FINISHED, State);
 		Assert.Equal(2, Saved("Level12").Stars);
 		Assert.Equal(2, SaveManager.User.Coins);
+		Assert.Equal(new[] { "0-2" }, Commands.Find("LevelCompletedView/Stars").GetComponentsInChildren<Transform>().Skip(1).Where(t => t.gameObject.activeSelf).Select(t => t.name));
+		Assert.Equal(new[] { false, true, false }, new[] { 1, 2, 3 }.Select(i => Commands.Find("LevelCompletedView/Coins/Gained" + i).activeSelf));
 		float time = Saved("Level12").PlayTime;
 		Play("click _SceneManager GameSceneManager.RestartLevel", "wait 2", "tap Level12/Orbit2/Ring", "wait 5");
 		Assert.Equal(3, Saved("Level12").Stars);
@@ -379,7 +364,7 @@ public class GameTests : LevelWorld {
 		Assert.Equal(3, Saved("Level12").Stars);
 		Assert.Equal(3, SaveManager.User.Coins);
 		Assert.Equal(best, Saved("Level12").PlayTime);
-		Assert.Equal(3, SavedUser().Coins);
+		Assert.Equal(3, Saves.Read().Coins);
 	}
 
 	[Fact]

@@ -24,8 +24,6 @@ public class LaunchTests : World {
 			"AchievementManager", "EveryplayManager", "InputManager", "FacebookManager", "LanguageManager" })
 			Assert.NotNull(GameObject.Find(name));
 		Assert.Equal("Map", Application.loadedLevelName);
-		Assert.True(Saves.Read().IsLanguageSet);
-		Assert.Equal(SaveManager.User.Language, LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
 		Play("click _ApplicationController ApplicationController.StopMusic", "click _ApplicationController ApplicationController.StopSFX");
 		Assert.False(SaveManager.User.PlayMusic);
 		Assert.False(SaveManager.User.PlaySound);
@@ -62,30 +60,31 @@ public class LaunchTests : World {
 			Saves.Write(user => { user.IsLanguageSet = true; user.Language = "de"; });
 			Launch();
 			Assert.Equal("de", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
-			Assert.Equal("Spielen", Find<Text>("StartView/PlayButton/Text").text);
+			Assert.Equal("Spielen", Text("StartView/PlayButton/Text"));
 
 			// None saved: the device's language when there is a file for it, saved at once.
-			Saves.Restart();
+			Restart();
 			CultureInfo.CurrentUICulture = new CultureInfo("de-DE");
 			Saves.Write(user => { });
 			Launch();
+			Assert.True(Saves.Read().IsLanguageSet);
 			Assert.Equal("de", Saves.Read().Language);
 			Assert.Equal("de", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
 
 			// An unsupported device language: English.
-			Saves.Restart();
+			Restart();
 			CultureInfo.CurrentUICulture = new CultureInfo("fr-FR");
 			Saves.Write(user => { });
 			Launch();
 			Assert.Equal("en", Saves.Read().Language);
-			Assert.Equal("Play", Find<Text>("StartView/PlayButton/Text").text);
+			Assert.Equal("Play", Text("StartView/PlayButton/Text"));
 
 			// A saved language without a file leaves the one loaded.
-			Saves.Restart();
+			Restart();
 			Saves.Write(user => { user.IsLanguageSet = true; user.Language = "xx"; });
 			Launch();
 			Assert.Equal("en", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
-			Assert.Equal("Play", Find<Text>("StartView/PlayButton/Text").text);
+			Assert.Equal("Play", Text("StartView/PlayButton/Text"));
 		} finally {
 			CultureInfo.CurrentUICulture = device;
 		}

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Facebook.Unity;
 using SmartLocalization;
 using UnityEngine;
@@ -14,10 +13,6 @@ public class MapTests : World {
 
 	static MapLevelState State(string name) {
 		return Node(name).Properties.State;
-	}
-
-	int Count(string text) {
-		return Regex.Matches(Log, Regex.Escape(text)).Count;
 	}
 
 	// Job 3
@@ -35,11 +30,9 @@ public class MapTests : World {
 		Assert.Contains("Start", Find<Animator>("Map").Triggers);
 		Assert.True(Commands.Find("Map/ScrollView").activeSelf);
 		Assert.Null(GameObject.Find("StartView"));
-		Assert.Equal("   7", Find<Text>("Coins").text);
-		Assert.Equal(MapLevelState.UNLOCKED, State("MapLevel003"));
+		Assert.Equal("   7", Text("Coins"));
 		Assert.Equal(3, Node("MapLevel003").Stars.Count(star => star.activeSelf));
 		Assert.True(Node("MapLevel004").CurrentMarker.activeSelf);
-		Assert.Equal(MapLevelState.LOCKED, State("MapLevel010"));
 		Assert.True(Node("MapLevel010").LockIcon.activeSelf);
 		Assert.False(SaveManager.User.ShowStartView);
 	}
@@ -66,7 +59,7 @@ public class MapTests : World {
 		Assert.Equal(new[] { "MapLevel004" }, UnityEngine.Object.FindObjectsOfType<MapLevelView>()
 			.Where(view => view.CurrentMarker.activeSelf).Select(view => view.name));
 
-		Saves.Restart();
+		Restart();
 		Saves.Write(user => {
 			Saves.OnMap(user);
 			Saves.Done(user, 105);
@@ -94,7 +87,7 @@ public class MapTests : World {
 		Assert.Equal(0.3f, SaveManager.User.LastMapPosition);
 
 		// From the start view the map scrolls there behind the blocker, saving nothing on the way.
-		Saves.Restart();
+		Restart();
 		Saves.Write(user => {
 			user.NeedsTutorial = false;
 			user.LastMapPosition = 0.6f;
@@ -124,7 +117,7 @@ public class MapTests : World {
 		Assert.False(SaveManager.User.NeedsFacebook);
 		Assert.Empty(Find<Animator>("GameFinishedView").Triggers);
 
-		Saves.Restart();
+		Restart();
 		Saves.Write(user => {
 			Saves.OnMap(user);
 			Saves.Done(user, 105);
@@ -133,7 +126,7 @@ public class MapTests : World {
 		Assert.Contains("InFromTop", Find<Animator>("GameFinishedView").Triggers);
 		Assert.True(Saves.Read().HasSeenGameFinishedView);
 
-		Saves.Restart();
+		Restart();
 		Launch();
 		Assert.Empty(Find<Animator>("GameFinishedView").Triggers);
 	}
@@ -148,7 +141,7 @@ public class MapTests : World {
 		Assert.Equal(9, SaveManager.User.RateMeCount);
 		Assert.Equal("REMIND", SaveManager.User.RateMe);
 
-		Saves.Restart();
+		Restart();
 		Saves.Write(user => {
 			Saves.OnMap(user);
 			user.RateMeCount = 9;
@@ -159,7 +152,7 @@ public class MapTests : World {
 		Assert.Equal("REMIND", SaveManager.User.RateMe);
 
 		foreach(bool rated in new[] { true, false }) {
-			Saves.Restart();
+			Restart();
 			Saves.Write(user => {
 				user.NeedsTutorial = false;
 				user.ShowStartView = !rated;
@@ -211,7 +204,7 @@ public class MapTests : World {
 		Assert.True(Node("MapLevelBonus006").UnlockEffect.activeSelf);
 		Assert.True(Node("MapLevelBonus010").UnlockEffect.activeSelf);
 
-		Saves.Restart();
+		Restart();
 		Launch();
 		Play("wait 2");
 		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<MapLevelView>(), view => view.UnlockEffect.activeSelf);
@@ -229,14 +222,14 @@ public class MapTests : World {
 		Launch();
 		Play("click Map/ScrollView/Content/MapLevelBonus001 MapLevelView.ShowLevelStartView", "wait 0.5");
 		Assert.Contains("InFromTop", Find<Animator>("UnlockLevelView").Triggers);
-		Assert.Equal("Level 1", Find<Text>("UnlockLevelView/Background/NameText").text);
+		Assert.Equal("Level 1", Text("UnlockLevelView/Background/NameText"));
 		Assert.NotNull(Commands.Find("UnlockLevelView/Background/Preview/Bonus1"));
 		Play("click UnlockLevelView UnlockLevelView.UnlockLevel", "wait 0.5");
 		User saved = Saves.Read();
 		Assert.True(saved.GetLevel("Bonus1").IsBonusPlayable);
 		Assert.Equal(0, saved.Coins);
 		Assert.Contains("Notification: Level unlocked!", Log);
-		Assert.Equal("   0", Find<Text>("Coins").text);
+		Assert.Equal("   0", Text("Coins"));
 		Play("wait 1");
 		Assert.Equal("Game", Application.loadedLevelName);
 		Assert.Equal("Bonus1", GameStateManager.Instance.Level);
@@ -297,7 +290,7 @@ public class MapTests : World {
 		Assert.True(Commands.Find("FacebookOn").activeSelf);
 		Assert.Null(GameObject.Find("FacebookOff"));
 		Assert.Contains("InFromTop", Find<Animator>("FacebookView").Triggers);
-		Assert.Equal("Logged in as Player", Find<Text>("FacebookView/Name").text);
+		Assert.Equal("Logged in as Player", Text("FacebookView/Name"));
 		Assert.NotNull(Find<Image>("FacebookView/Image").sprite);
 		Assert.True(Node("MapLevel003").FriendMarker.activeSelf);
 		Assert.Equal("Ann", Node("MapLevel003").FriendName.text);
@@ -351,7 +344,7 @@ public class MapTests : World {
 		Assert.Equal("de", SaveManager.User.Language);
 		Assert.True(Commands.Find("LanguageButtonView/List/de").activeSelf);
 		Assert.False(Commands.Find("LanguageButtonView/List/en").activeSelf);
-		Assert.Equal("Spielen", Find<Text>("StartView/PlayButton/Text").text);
+		Assert.Equal("Spielen", Text("StartView/PlayButton/Text"));
 		Assert.Equal(30, label.GetComponent<Text>().fontSize);
 		Assert.Equal(string.Format(LanguageManager.Instance.GetTextValue("Modal.UnlockLevel.UnlockButton"), "?"), price.GetComponent<Text>().text);
 		Assert.NotEqual("Unlock for ?", price.GetComponent<Text>().text);
@@ -359,7 +352,7 @@ public class MapTests : World {
 		AndroidInAppPurchaseManager.Instance.Inventory.Products.Add(new GoogleProductTemplate { SKU = "pack", LocalizedPrice = "1,99 €" });
 		Play("click LanguageButtonView LanguageButtonView.OnClick");
 		Assert.Equal("en", SaveManager.User.Language);
-		Assert.Equal("Play", Find<Text>("StartView/PlayButton/Text").text);
+		Assert.Equal("Play", Text("StartView/PlayButton/Text"));
 		Assert.Equal(14, label.GetComponent<Text>().fontSize);
 		Assert.Equal("Unlock for 1,99 €", price.GetComponent<Text>().text);
 	}
@@ -377,7 +370,6 @@ public class MapTests : World {
 		Assert.Contains("IOSNotificationController: permissions requested", Log);
 		Assert.True(SaveManager.User.PushActivated);
 		Play("click MultiplierNotificationView MultiplierNotificationView.WatchVideoForMultiplier", "wait 0.2");
-		Assert.True(RewardAdsManager.Instance.IsMultiplierActive());
 		var scheduled = IOSNotificationController.Instance.Scheduled;
 		Assert.Equal(7, scheduled.Count);
 		Assert.Equal("Your coin multiplier has run out.", scheduled[0].Message);

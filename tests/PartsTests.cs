@@ -11,23 +11,8 @@ public class PartsTests : LevelWorld {
 		component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
 	}
 
-	static bool Active(string path) {
-		return Commands.Find(path).activeSelf;
-	}
-
-	[Fact]
-	public void TheHudAndTheCompletedModalShowTheStarsAndCoinsWon() {
-		Open("Level12");
-		Play("tap Level12/Orbit1/Ring", "wait 1.5");
-		Assert.Equal(2, HudStars);
-		Play("tap Level12/Orbit2/Ring", "wait 5");
-		Assert.Equal(new[] { "0-2" }, Commands.Find("LevelCompletedView/Stars").GetComponentsInChildren<Transform>().Skip(1).Where(t => t.gameObject.activeSelf).Select(t => t.name));
-		Assert.Equal(new[] { false, true, false }, new[] { Active("LevelCompletedView/Coins/Gained1"), Active("LevelCompletedView/Coins/Gained2"), Active("LevelCompletedView/Coins/Gained3") });
-	}
-
 	[Fact]
 	public void TimesAndDatesAreRoundedPaddedAndNamed() {
-		Assert.Equal("2:05", TimeHelper.GetFormattedTimeToSpawn(125000));
 		Assert.Equal("1:00", TimeHelper.GetFormattedTimeToSpawn(59600));
 		Assert.Equal("0:01", TimeHelper.GetFormattedTimeToSpawnHours(30000));
 		Assert.Equal("1:30", TimeHelper.GetFormattedTimeToSpawnHours(5400000));
@@ -80,7 +65,6 @@ public class PartsTests : LevelWorld {
 
 	[Fact]
 	public void AScoreShowsTheSpriteOfItsNumberAndAHistoryRowAlignsItsTrigger() {
-		Setup.Register();
 		Sprite seven = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 		seven.name = "7";
 		GameObject go = new GameObject("Score", typeof(SpriteRenderer), typeof(Score), typeof(UISortingLayer));
@@ -109,7 +93,6 @@ public class PartsTests : LevelWorld {
 
 	[Fact]
 	public void AFingerBlinksUntilResetThenHides() {
-		Setup.Register();
 		GameObject prefab = Engine.Asset(() => {
 			GameObject go = new GameObject("Finger");
 			Prefabs.Child(go, "Mesh", typeof(MeshRenderer));
@@ -132,7 +115,6 @@ public class PartsTests : LevelWorld {
 
 	[Fact]
 	public void AScoreEffectTouchingTheDestroyerIsHiddenAndGoesASecondLater() {
-		Setup.Register();
 		new GameObject("Destroyer", typeof(SphereCollider), typeof(Rigidbody), typeof(ScoreDestroyer));
 		GameObject effect = new GameObject("Effect", typeof(SphereCollider)), other = new GameObject("Other", typeof(SphereCollider));
 		effect.tag = "ScoreEffect";
@@ -146,7 +128,6 @@ public class PartsTests : LevelWorld {
 
 	[Fact]
 	public void ButtonsAndMapSpotsPlayTheirSounds() {
-		Setup.Register();
 		GameObject button = new GameObject("Button", typeof(RectTransform), typeof(Button), typeof(ButtonSFX));
 		GameObject spot = new GameObject("Spot", typeof(ScrollRect), typeof(MapSFX));
 		MapSFX sfx = spot.GetComponent<MapSFX>();

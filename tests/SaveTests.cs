@@ -1,13 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The save file as the tests of launch, save and map prepare and read it, and a restart that keeps it.
+/// The save file as the tests of launch, save and map prepare and read it.
 /// </summary>
 static class Saves {
 	static string FileName {
@@ -39,13 +38,6 @@ static class Saves {
 		user.NeedsTutorial = false;
 		user.ShowStartView = false;
 		user.NeedsFacebook = false;
-	}
-
-	/// <summary>Ends the world as a killed app does (no quit, no pause), keeping the save folder.</summary>
-	public static void Restart() {
-		Engine.Reset();
-		typeof(SaveManager).GetField("_user", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		typeof(PurchaseManager).GetField("_isInited", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 	}
 
 	/// <summary>Seconds from now to a saved DateTime.ToBinary deadline.</summary>
@@ -97,7 +89,7 @@ public class SaveTests : World {
 				Assert.InRange(Saves.SecondsTo(user.LuckyCat), -60, 1);
 				Assert.InRange(Saves.SecondsTo(user.SkipLevelVideo), -60, 1);
 			}
-			Saves.Restart();
+			Restart();
 		}
 	}
 

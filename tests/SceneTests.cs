@@ -11,7 +11,7 @@ public class TutorialTests : LevelWorld {
 		Assert.Equal("TutorialScrub", Find<Animator>("TutorialView").State);
 		Assert.Equal(1f, Find<CanvasGroup>("TutorialView").alpha);
 		Play("click TutorialView TutorialView.OnAnimationEvent TutorialScrubEnd", "wait 1");
-		Assert.False(SavedUser().NeedsTutorial);
+		Assert.False(Saves.Read().NeedsTutorial);
 		Assert.Equal(1, Count("Social: report progress"));
 		Assert.NotNull(GameObject.Find("MapSceneManager"));
 	}
@@ -49,7 +49,7 @@ public class CalibrationTests : LevelWorld {
 		Assert.Equal("Speed: 3.20", Text("CalibrationView/Speed"));
 		Assert.All(UnityEngine.Object.FindObjectsOfType<VectorBase>(), shape => Assert.Equal(3.2f, shape.GetLine().textureScale, 3));
 		Play("click CalibrationView CalibrationView.EndCalibration", "wait 1");
-		User saved = SavedUser();
+		User saved = Saves.Read();
 		Assert.True(saved.hasBeenCalibrated);
 		Assert.Equal(3.2f, saved.textureScale, 3);
 		Assert.NotNull(GameObject.Find("MapSceneManager"));
@@ -82,7 +82,6 @@ public class CalibrationTests : LevelWorld {
 public class OrbitTests : LevelWorld {
 	[Fact]
 	public void OrbitInitialisesWithItsPlatformsKeysAndHandsOnTheViewsStatus() {
-		Setup.Register();
 		Orbit.SettingsGA.gameKey = new[] { "android-key", "ios-key" };
 		try {
 			new GameObject("Orbit").AddComponent<Orbit>();

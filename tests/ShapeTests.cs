@@ -11,7 +11,7 @@ public class ShapeTests : LevelWorld {
 		Engine.RegisterScene("Level16", () => {
 			Transform level = Levels.Root("Level16", 1, 0, 0);
 			foreach(var shape in Shapes)
-				Levels.Orbit(level, shape.Key.ToString(), shape.Key, shape.Value, 2f, 2f);
+				Levels.Orbit(level, shape.Type.ToString(), shape.Type, shape.Direction, 2f, 2f);
 		});
 		// Orbits that glide, circle around a point and follow checkpoints.
 		Engine.RegisterScene("Level17", () => {
@@ -35,12 +35,13 @@ public class ShapeTests : LevelWorld {
 		});
 	}
 
-	static readonly Dictionary<SplineType, ShapeDirection> Shapes = new Dictionary<SplineType, ShapeDirection> {
-		{ SplineType.CIRCLE, ShapeDirection.UP }, { SplineType.ELLIPSE, ShapeDirection.HORIZONTAL },
-		{ SplineType.HALF_CIRCLE, ShapeDirection.UP }, { SplineType.HALF_TRIANGLE, ShapeDirection.UP },
-		{ SplineType.QUARTER_CIRCLE, ShapeDirection.UP_RIGHT }, { SplineType.SQUARE, ShapeDirection.ROTATED },
-		{ SplineType.TRIANGLE, ShapeDirection.UP }, { SplineType.RECTANGLE, ShapeDirection.HORIZONTAL },
-		{ SplineType.LINE_BACK_AND_FORTH, ShapeDirection.UP }, { SplineType.LINE_REPEATING, ShapeDirection.UP }
+	/// <summary>Each shape with its direction and the kind, closure, width and height of its path.</summary>
+	static readonly (SplineType Type, ShapeDirection Direction, string Path)[] Shapes = {
+		(SplineType.CIRCLE, ShapeDirection.UP, "Continuous closed 4 4"), (SplineType.ELLIPSE, ShapeDirection.HORIZONTAL, "Continuous closed 4 2"),
+		(SplineType.HALF_CIRCLE, ShapeDirection.UP, "Continuous closed 4 2.25"), (SplineType.HALF_TRIANGLE, ShapeDirection.UP, "Discrete closed 4 4"),
+		(SplineType.QUARTER_CIRCLE, ShapeDirection.UP_RIGHT, "Continuous closed 4 4"), (SplineType.SQUARE, ShapeDirection.ROTATED, "Continuous closed 4 4"),
+		(SplineType.TRIANGLE, ShapeDirection.UP, "Discrete closed 4 4"), (SplineType.RECTANGLE, ShapeDirection.HORIZONTAL, "Continuous closed 8 4"),
+		(SplineType.LINE_BACK_AND_FORTH, ShapeDirection.UP, "Continuous open 4 0"), (SplineType.LINE_REPEATING, ShapeDirection.UP, "Continuous open 4 0")
 	};
 
 	static Spline Moving(Transform level, string name, Vector3 at, float step) {
@@ -53,35 +54,28 @@ public class ShapeTests : LevelWorld {
 		return spline;
 	}
 
-	/// <summary>Positions of the transform over that many frames.</summary>
-	static List<Vector3> Track(Transform transform, int frames) {
-		List<Vector3> track = new List<Vector3>();
+	/// <summary>Positions of each transform over that many frames.</summary>
+	static List<Vector3>[] Track(int frames, params Transform[] transforms) {
+		List<Vector3>[] tracks = transforms.Select(t => new List<Vector3>()).ToArray();
 		for(int i = 0; i < frames; i++) {
 			Engine.Step();
-			track.Add(transform.position);
+			for(int t = 0; t < transforms.Length; t++)
+				tracks[t].Add(transforms[t].position);
 		}
-		return track;
+		return tracks;
 	}
 
 	[Fact]
 	public void EachShapeBuildsAClosedPathOrAnOpenLineOfItsKindAndSize() {
 		Open("Level16");
-		// Kind, closed, width and height of the path.
-		var expected = new Dictionary<SplineType, string> {
-			{ SplineType.CIRCLE, "Continuous closed 4 4" }, { SplineType.ELLIPSE, "Continuous closed 4 2" },
-			{ SplineType.HALF_CIRCLE, "Continuous closed 4 2.25" }, { SplineType.HALF_TRIANGLE, "Discrete closed 4 4" },
-			{ SplineType.QUARTER_CIRCLE, "Continuous closed 4 4" }, { SplineType.SQUARE, "Continuous closed 4 4" },
-			{ SplineType.TRIANGLE, "Discrete closed 4 4" }, { SplineType.RECTANGLE, "Continuous closed 8 4" },
-			{ SplineType.LINE_BACK_AND_FORTH, "Continuous open 4 0" }, { SplineType.LINE_REPEATING, "Continuous open 4 0" }
-		};
-		foreach(SplineType type in Shapes.Keys) {
+		foreach(var (type, _, path) in Shapes) {
 			Spline spline = Find<Spline>("Level16/" + type);
 			VectorLine line = spline.Vector.GetLine();
 			List<Vector3> points = line.points3;
 			Assert.True(points.Count >= 4, type.ToString());
 			bool closed = (points[0] - points[points.Count - 1]).magnitude < 0.001f;
 			float width = points.Max(p => p.x) - points.Min(p => p.x), height = points.Max(p => p.y) - points.Min(p => p.y);
-			Assert.Equal(expected[type], string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2:0.##} {3:0.##}",
+			Assert.Equal(path, string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2:0.##} {3:0.##}",
 				line.lineType, closed ? "closed" : "open", width, height));
 			Assert.Equal(type == SplineType.LINE_BACK_AND_FORTH, spline.Vector.BackAndForth);
 			Assert.Equal(spline.transform, line.drawTransform);
@@ -93,15 +87,9 @@ public class ShapeTests : LevelWorld {
 	[Fact]
 	public void OrbitsGlideToAndFroCircleAroundAPointAndVisitTheirCheckpointsInTurn() {
 		Open("Level17");
-		Transform glides = Commands.Find("Level17/Glides").transform, circles = Commands.Find("Level17/Circles").transform;
-		Transform visits = Commands.Find("Level17/Visits").transform;
-		List<Vector3> glide = new List<Vector3>(), circle = new List<Vector3>(), visit = new List<Vector3>();
-		for(int i = 0; i < 600; i++) {
-			Engine.Step();
-			glide.Add(glides.position);
-			circle.Add(circles.position);
-			visit.Add(visits.position);
-		}
+		Transform circles = Commands.Find("Level17/Circles").transform;
+		var tracks = Track(600, Commands.Find("Level17/Glides").transform, circles, Commands.Find("Level17/Visits").transform);
+		List<Vector3> glide = tracks[0], circle = tracks[1], visit = tracks[2];
 		int far = glide.FindIndex(p => p.x > 2.95f);
 		Assert.True(far >= 0 && glide.Skip(far).Any(p => p.x < 0.1f));
 		Assert.All(circle, p => Assert.Equal(4f, (p - new Vector3(0, -6, 0)).magnitude, 2));
@@ -117,8 +105,8 @@ public class ShapeTests : LevelWorld {
 	public void ASphereRidesABackAndForthLineToAndFroButJumpsBackOnARepeatingOne() {
 		Open("Level18");
 		Play("tap Level18/Forth/Ring", "tap Level18/Repeats/Ring");
-		List<float> forth = Track(Spheres("Level18/Forth").Single().transform, 240).Select(p => p.x).ToList();
-		List<float> repeats = Track(Spheres("Level18/Repeats").Single().transform, 240).Select(p => p.x).ToList();
+		var tracks = Track(240, Spheres("Level18/Forth").Single().transform, Spheres("Level18/Repeats").Single().transform);
+		List<float> forth = tracks[0].Select(p => p.x).ToList(), repeats = tracks[1].Select(p => p.x).ToList();
 		var forthSteps = forth.Skip(1).Select((x, i) => x - forth[i]).ToList();
 		var repeatSteps = repeats.Skip(1).Select((x, i) => x - repeats[i]).ToList();
 		Assert.All(forthSteps, step => Assert.True(Math.Abs(step) < 0.2f));
@@ -159,7 +147,6 @@ public class OrbitalTests : World {
 	Transform _root;
 
 	public OrbitalTests() {
-		Setup.Register();
 		GameObject root = new GameObject("Orbital", typeof(Rigidbody));
 		_root = root.transform;
 		foreach(string name in new[] { "OrbitalSmall", "OrbitalSmallFill", "OrbitalMedium", "OrbitalMediumFill", "OrbitalLarge", "OrbitalLargeFill", "CROSS" })

@@ -10,10 +10,6 @@ public class ShopTests : World {
 		return Find<ShopView>("ShopView").productSKUs[index];
 	}
 
-	static Text Label(string path) {
-		return Find<Text>(path);
-	}
-
 	void OpenShop() {
 		Saves.Write(Saves.OnMap);
 		Launch();
@@ -24,7 +20,7 @@ public class ShopTests : World {
 	[Fact]
 	public void TheShopSellsCoinPacksOnlyWhenPaidAndGivesFiveCoinsForAVideo() {
 		OpenShop();
-		Assert.Equal("0", Label("ShopView/Balance").text);
+		Assert.Equal("0", Text("ShopView/Balance"));
 		Play("click ShopView ShopView.PurchaseProduct 0", "wait 0.2");
 		Assert.Contains(Unpaid, Log);
 		Assert.Equal(0, SaveManager.User.Coins);
@@ -32,16 +28,18 @@ public class ShopTests : World {
 		AndroidInAppPurchaseManager.MarkPaid(Sku(0));
 		Play("click ShopView ShopView.PurchaseProduct 0", "wait 0.2");
 		Assert.Equal(25, Saves.Read().Coins);
-		Assert.Equal("x25", Label("IAPNotificationView/Amount").text);
-		Assert.Equal("You got 25 coins!", Label("IAPNotificationView/Message").text);
+		Assert.Equal("x25", Text("IAPNotificationView/Amount"));
+		Assert.Equal("You got 25 coins!", Text("IAPNotificationView/Message"));
 		Assert.Contains("Show", Find<Animator>("IAPNotificationView").Triggers);
+		Assert.True(SaveManager.User.RemoveAds);
 		Play("click IAPNotificationView IAPNotificationView.Hide");
-		Assert.Equal("25", Label("ShopView/Balance").text);
+		Assert.Equal("25", Text("ShopView/Balance"));
+		Assert.Equal("  25", Text("Coins"));
 
 		Assert.True(Commands.Find("ShopView/VideoButton").activeSelf);
 		Play("click ShopView ShopView.WatchVideoAds", "wait 1");
 		Assert.Equal(30, Saves.Read().Coins);
-		Assert.Equal("30", Label("ShopView/Balance").text);
+		Assert.Equal("30", Text("ShopView/Balance"));
 		Assert.False(Commands.Find("ShopView/VideoButton").activeSelf);
 	}
 
@@ -57,7 +55,7 @@ public class ShopTests : World {
 		Assert.Contains("Notification: Ads removed. Thank you!", Log);
 		Assert.False(Commands.Find("ShopView/RemoveAdsButton").activeSelf);
 		Assert.True(Commands.Find("ShopView/BestOfferButton").activeSelf);
-		Assert.Equal("   0", Label("Coins").text);
+		Assert.Equal("   0", Text("Coins"));
 		Assert.DoesNotContain("Billing: consumed", Log);
 	}
 
@@ -65,13 +63,13 @@ public class ShopTests : World {
 	public void PricesComeFromTheStoreAndAPlaceholderPriceKeepsTheLabel() {
 		Saves.Write(Saves.OnMap);
 		Launch();
-		Label("ShopView/Price5").text = "2 $";
+		Find<Text>("ShopView/Price5").text = "2 $";
 		AndroidInAppPurchaseManager.Instance.Inventory.Products.Add(new GoogleProductTemplate { SKU = Sku(0), LocalizedPrice = "0,99 €" });
 		AndroidInAppPurchaseManager.Instance.Inventory.Products.Add(new GoogleProductTemplate { SKU = Sku(4), LocalizedPrice = "1 $" });
 		Play("click ShopView ShopView.Show true", "wait 0.5");
-		Assert.Equal("0,99 €", Label("ShopView/Price1").text);
-		Assert.Equal("", Label("ShopView/Price2").text);
-		Assert.Equal("2 $", Label("ShopView/Price5").text);
+		Assert.Equal("0,99 €", Text("ShopView/Price1"));
+		Assert.Equal("", Text("ShopView/Price2"));
+		Assert.Equal("2 $", Text("ShopView/Price5"));
 	}
 
 	[Fact]
@@ -117,7 +115,7 @@ public class ShopTests : World {
 		Assert.False(SaveManager.User.HasAllLevels);
 
 		// Relaunched with remove-ads owned in the store: restored, kept (not consumed).
-		Saves.Restart();
+		Restart();
 		AndroidInAppPurchaseManager.Instance.Inventory.Purchases.Add(new GooglePurchaseTemplate { SKU = removeAds });
 		Launch();
 		Play("click MapSceneManager MapSceneManager.RestorePurchases", "wait 0.3");
@@ -126,7 +124,7 @@ public class ShopTests : World {
 		Assert.DoesNotContain("Billing: consumed", Log);
 
 		// An unconsumed coin pack is consumed and credited.
-		Saves.Restart();
+		Restart();
 		AndroidInAppPurchaseManager.Instance.Inventory.Purchases.Add(new GooglePurchaseTemplate { SKU = coins });
 		Launch();
 		Play("wait 0.3");
@@ -135,25 +133,16 @@ public class ShopTests : World {
 	}
 
 	[Fact]
-	public void EventsReachEveryListenerOfTheLoadedSceneAndNoneOfAnUnloadedOne() {
+	public void APurchaseInTheGameReachesItsListenersAndNoneOfTheUnloadedMap() {
 		OpenShop();
-		SaveManager.User.Coins = 42;
-		Play("click IAPNotificationView IAPNotificationView.Hide");
-		Assert.Equal("  42", Label("Coins").text);
-		Assert.Equal("42", Label("ShopView/Balance").text);
 		string pack = Sku(0);
-		AndroidInAppPurchaseManager.MarkPaid(pack);
-		Play("click ShopView ShopView.PurchaseProduct 0", "wait 0.2");
-		Assert.Equal(67, SaveManager.User.Coins);
-		Assert.True(SaveManager.User.RemoveAds);
-
 		GameStateManager.Instance.Level = "Level1";
 		Play("load Game", "wait 1");
 		AndroidInAppPurchaseManager.MarkPaid(pack);
 		PurchaseManager.Purchase(pack);
 		Play("wait 0.2");
-		Assert.Equal(92, Saves.Read().Coins);
-		Assert.Equal("x25", Label("IAPNotificationView/Amount").text);
+		Assert.Equal(25, Saves.Read().Coins);
+		Assert.Equal("x25", Text("IAPNotificationView/Amount"));
 		Assert.DoesNotContain("Exception", Log);
 	}
 }

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -16,11 +18,9 @@ public abstract class World : IDisposable {
 
 	protected World() {
 		Setup.Register();
-		Engine.Reset();
+		Restart();
 		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "orbits-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Engine.PersistentDataPath);
-		SetStatic(typeof(SaveManager), "_user", null);
-		SetStatic(typeof(PurchaseManager), "_isInited", false);
 		Console.SetOut(_log);
 	}
 
@@ -32,6 +32,13 @@ public abstract class World : IDisposable {
 
 	static void SetStatic(Type type, string field, object value) {
 		type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
+	}
+
+	/// <summary>Ends the world as a killed app does (no quit, no pause), keeping the save folder.</summary>
+	protected static void Restart() {
+		Engine.Reset();
+		SetStatic(typeof(SaveManager), "_user", null);
+		SetStatic(typeof(PurchaseManager), "_isInited", false);
 	}
 
 	/// <summary>What the game and the stand-ins have printed so far.</summary>
@@ -46,6 +53,15 @@ public abstract class World : IDisposable {
 	protected void Play(params string[] lines) {
 		foreach (string line in lines)
 			Commands.Run(line);
+	}
+
+	/// <summary>How many log lines hold text.</summary>
+	protected int Count(string text) {
+		return Log.Split('\n').Count(line => line.Contains(text));
+	}
+
+	protected static string Text(string path) {
+		return Find<Text>(path).text;
 	}
 
 	protected static T Find<T>(string path) where T : Component {

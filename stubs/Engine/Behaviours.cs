@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: Component, Behaviour, MonoBehaviour, coroutines and their yield instructions.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -9,55 +8,23 @@ namespace UnityEngine {
 
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
+		public string tag { get { return gameObject.tag; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-
-		public Component GetComponent(Type type) {
-			return gameObject.GetComponent(type);
-		}
 
 		public T GetComponent<T>() {
 			return gameObject.GetComponent<T>();
-		}
-
-		public Component GetComponent(string type) {
-			return gameObject.GetComponent(type);
-		}
-
-		public Component[] GetComponents(Type type) {
-			return gameObject.GetComponents(type);
-		}
-
-		public T[] GetComponents<T>() {
-			return gameObject.GetComponents<T>();
-		}
-
-		public Component GetComponentInChildren(Type type) {
-			return gameObject.GetComponentInChildren(type);
 		}
 
 		public T GetComponentInChildren<T>() {
 			return gameObject.GetComponentInChildren<T>();
 		}
 
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) {
-			return gameObject.GetComponentsInChildren(type, includeInactive);
-		}
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
 			return gameObject.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public Component GetComponentInParent(Type type) {
-			return gameObject.GetComponentInParent(type);
-		}
-
 		public T GetComponentInParent<T>() {
 			return gameObject.GetComponentInParent<T>();
-		}
-
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			gameObject.SendMessage(methodName, value, options);
 		}
 	}
 
@@ -99,14 +66,11 @@ namespace UnityEngine {
 
 		/// <summary>Calls the named method after that much scaled time.</summary>
 		public void Invoke(string methodName, float time) {
-			Engine.invokes.Add(new Engine.Invocation { owner = this, name = methodName, at = Engine.time + time });
+			Engine.invokes.Add((this, methodName, Engine.time + time));
 		}
 	}
 
-	public class YieldInstruction {
-	}
-
-	public sealed class Coroutine : YieldInstruction {
+	public sealed class Coroutine {
 		internal MonoBehaviour owner;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
@@ -115,7 +79,7 @@ namespace UnityEngine {
 		internal bool done;
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction {
+	public sealed class WaitForSeconds {
 		internal readonly float seconds;
 
 		public WaitForSeconds(float seconds) {
@@ -123,9 +87,9 @@ namespace UnityEngine {
 		}
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction {
+	public sealed class WaitForEndOfFrame {
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction {
+	public sealed class WaitForFixedUpdate {
 	}
 }

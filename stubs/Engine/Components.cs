@@ -5,13 +5,12 @@ using System.Linq;
 
 namespace UnityEngine {
 	public class Camera : Behaviour {
-		public float fieldOfView = 60;
-
 		/// <summary>The active camera tagged MainCamera.</summary>
 		public static Camera main { get { return GameObject.FindGameObjectsWithTag("MainCamera").Select(go => go.GetComponent<Camera>()).FirstOrDefault(c => c != null); } }
 
+		/// <summary>For a field of view of 60 degrees.</summary>
 		public Ray ScreenPointToRay(Vector3 position) {
-			float tan = Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2), aspect = (float)Screen.width / Screen.height;
+			float tan = Mathf.Tan(30 * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
 			var direction = new Vector3((position.x / Screen.width * 2 - 1) * tan * aspect, (position.y / Screen.height * 2 - 1) * tan, 1);
 			return new Ray(transform.position, transform.rotation * direction);
 		}
@@ -19,28 +18,14 @@ namespace UnityEngine {
 
 	public class Material : Object {
 		public Color color = Color.white;
-
-		public Material() {
-		}
-
-		public Material(Material source) {
-			color = source.color;
-		}
 	}
 
 	public class Renderer : Behaviour {
 		static readonly List<string> layers = new List<string> { "Default" };
-		[NonSerialized] Material own;
-
-		public Material sharedMaterial;
+		/// <summary>Not shared: an Instantiate copy gets a new one.</summary>
+		[NonSerialized] public Material material = new Material();
 		public int sortingLayerID;
 		public int sortingOrder;
-
-		/// <summary>This renderer's own copy of the shared material, made on first use.</summary>
-		public Material material {
-			get { return own ?? (own = sharedMaterial == null ? new Material() : new Material(sharedMaterial)); }
-			set { own = sharedMaterial = value; }
-		}
 
 		public string sortingLayerName {
 			get { return sortingLayerID < layers.Count ? layers[sortingLayerID] : ""; }
@@ -88,12 +73,8 @@ namespace UnityEngine {
 	}
 
 	public class Sprite : Object {
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) {
-			return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture.name };
+			return new Sprite { name = texture.name };
 		}
 	}
 
@@ -123,10 +104,6 @@ namespace UnityEngine {
 
 	public class AudioClip : Object {
 		public bool isReadyToPlay { get { return true; } }
-
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) {
-			return new AudioClip { name = name };
-		}
 	}
 
 	/// <summary>Plays no sound; isPlaying follows Play and Stop.</summary>

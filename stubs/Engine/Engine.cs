@@ -10,18 +10,14 @@ using Newtonsoft.Json;
 namespace UnityEngine {
 	/// <summary>Runs the scripts as the engine would, on simulated time stepped by the host or a test (60 frames a second).</summary>
 	public static class Engine {
-		internal sealed class Invocation {
-			internal MonoBehaviour owner;
-			internal string name;
-			internal double at;
-		}
-
 		enum Phase { Frame, Fixed, End }
+
+		const float FixedStep = 0.02f;
 
 		internal static readonly List<GameObject> objects = new List<GameObject>(), assets = new List<GameObject>();
 		internal static readonly List<Component> colliders = new List<Component>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal static readonly List<Invocation> invokes = new List<Invocation>();
+		internal static readonly List<(MonoBehaviour owner, string name, double at)> invokes = new List<(MonoBehaviour, string, double)>();
 		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 		static readonly List<MonoBehaviour> scripts = new List<MonoBehaviour>(), startQueue = new List<MonoBehaviour>(), pendingAwake = new List<MonoBehaviour>();
 		static readonly List<(int frame, Action action)> later = new List<(int, Action)>();
@@ -31,8 +27,7 @@ namespace UnityEngine {
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
-		internal static double time, unscaledTime, sinceLoad;
+		internal static double time, sinceLoad;
 		static double fixedAccumulator;
 		internal static int assetDepth;
 		static int building, stamp;
@@ -85,7 +80,7 @@ namespace UnityEngine {
 			ticks.Add(tick);
 		}
 
-		/// <summary>Sends OnApplicationPause to every script, as the device does when the game goes to the background or back.</summary>
+		/// <summary>Sends OnApplicationPause to every script, as the device does.</summary>
 		public static void Pause(bool paused) {
 			Broadcast("OnApplicationPause", paused);
 		}
@@ -99,33 +94,25 @@ namespace UnityEngine {
 			inFrame = true;
 			try {
 				FrameCount++;
-				Time.unscaledDeltaTime = 1f / 60;
-				unscaledTime += 1.0 / 60;
 				double delta = 1.0 / 60 * Time.timeScale;
 				time += delta;
 				sinceLoad += delta;
 				fixedAccumulator += delta;
 				RunStarts();
-				while (fixedAccumulator >= Time.fixedDeltaTime - 1e-7) {
-					fixedAccumulator -= Time.fixedDeltaTime;
-					Time.deltaTime = Time.fixedDeltaTime;
+				while (fixedAccumulator >= FixedStep - 1e-7) {
+					fixedAccumulator -= FixedStep;
+					Time.deltaTime = FixedStep;
 					Pass("FixedUpdate");
 					Triggers.Step();
 					Resume(Phase.Fixed);
 					RunStarts();
 				}
 				Time.deltaTime = (float)delta;
-				RunStarts();
 				Pass("Update");
 				Resume(Phase.Frame);
-				foreach (var inv in invokes.ToArray())
-					if (Due(inv.at)) {
-						invokes.Remove(inv);
-						if (!inv.owner.destroyed) Send(inv.owner, inv.name);
-					}
-				var due = later.FindAll(l => l.frame < FrameCount);
-				later.RemoveAll(l => l.frame < FrameCount);
-				foreach (var l in due) Guard(l.action);
+				foreach (var inv in Take(invokes, i => Due(i.at)))
+					if (!inv.owner.destroyed) Send(inv.owner, inv.name);
+				foreach (var l in Take(later, l => l.frame < FrameCount)) Guard(l.action);
 				foreach (var tick in ticks.ToArray()) {
 					bool more = false;
 					Guard(() => more = tick());
@@ -138,13 +125,18 @@ namespace UnityEngine {
 					loads.RemoveAt(0);
 					DoLoad(load.name, load.additive);
 				}
-				var gone = destroys.FindAll(d => Due(d.at));
-				destroys.RemoveAll(d => Due(d.at));
-				foreach (var d in gone) DestroyNow(d.obj);
+				foreach (var d in Take(destroys, d => Due(d.at))) DestroyNow(d.obj);
 				Prune();
 			} finally {
 				inFrame = false;
 			}
+		}
+
+		/// <summary>Removes and returns the items that are due.</summary>
+		static List<T> Take<T>(List<T> list, Predicate<T> due) {
+			var taken = list.FindAll(due);
+			list.RemoveAll(due);
+			return taken;
 		}
 
 		/// <summary>Destroys every world object, clears what is pending and sets time back to 0.</summary>
@@ -155,7 +147,7 @@ namespace UnityEngine {
 			foreach (var list in new IList[] { startQueue, pendingAwake, coroutines, invokes, later, ticks, destroys, loads }) list.Clear();
 			keys.Clear();
 			Triggers.Clear();
-			time = unscaledTime = sinceLoad = fixedAccumulator = 0;
+			time = sinceLoad = fixedAccumulator = 0;
 			Time.timeScale = 1;
 			levelName = "";
 			QuitCalled = false;
@@ -382,28 +374,15 @@ namespace UnityEngine {
 					if (type.IsInstanceOfType(go)) found.Add(go);
 					found.AddRange(go.GetComponents(type));
 				}
-			if (all) found.AddRange(resources.Values.Where(type.IsInstanceOfType).Except(found));
 			return found.ToArray();
-		}
-
-		internal static Type FindType(string name) {
-			if (!types.TryGetValue(name, out var type)) {
-				foreach (var asm in AppDomain.CurrentDomain.GetAssemblies()) {
-					type = asm.GetType(name) ?? asm.GetType("UnityEngine." + name);
-					if (type != null && typeof(Component).IsAssignableFrom(type)) break;
-					type = null;
-				}
-				types[name] = type;
-			}
-			return type;
 		}
 
 		/// <summary>A registered asset, else a ScriptableObject filled from DataPath/path.json.</summary>
 		internal static Object LoadResource(string path, Type type) {
-			if (resources.TryGetValue(path, out var asset)) return type.IsInstanceOfType(asset) ? asset : null;
+			if (resources.TryGetValue(path, out var asset)) return asset;
 			var file = Path.Combine(DataPath, path + ".json");
-			if (!typeof(ScriptableObject).IsAssignableFrom(type) || !File.Exists(file)) return null;
-			var so = ScriptableObject.CreateInstance(type);
+			if (!File.Exists(file)) return null;
+			var so = (Object)Activator.CreateInstance(type, true);
 			so.name = Path.GetFileName(path);
 			JsonConvert.PopulateObject(File.ReadAllText(file), so);
 			return resources[path] = so;
@@ -413,11 +392,9 @@ namespace UnityEngine {
 	public static class Time {
 		public static float time { get { return (float)Engine.time; } }
 		public static float deltaTime { get; internal set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		/// <summary>0 stops scaled time and whatever waits on it.</summary>
 		public static float timeScale { get; set; } = 1;
 		public static float timeSinceLevelLoad { get { return (float)Engine.sinceLoad; } }
-		public static float unscaledTime { get { return (float)Engine.unscaledTime; } }
-		public static float unscaledDeltaTime { get; internal set; }
+		public static float unscaledDeltaTime { get { return 1f / 60; } }
 	}
 }

@@ -4,22 +4,17 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public sealed class GameObject : Object {
 		internal readonly List<Component> components = new List<Component>();
-		internal bool asset, keep, active = true;
+		internal bool asset, keep;
 
 		public string tag = "Untagged";
 		public int layer;
 
 		public Transform transform { get; private set; }
 		public GameObject gameObject { get { return this; } }
-		public bool activeSelf { get { return active; } }
-		public bool activeInHierarchy { get { return active && (transform.parentT == null || transform.parentT.gameObject.activeInHierarchy); } }
-
-		public GameObject() : this("New Game Object") {
-		}
+		public bool activeSelf { get; internal set; } = true;
+		public bool activeInHierarchy { get { return activeSelf && (transform.parentT == null || transform.parentT.gameObject.activeInHierarchy); } }
 
 		/// <summary>Adding RectTransform here (or later) replaces the Transform.</summary>
 		public GameObject(string name, params Type[] types) : this(name, true) {
@@ -42,9 +37,8 @@ namespace UnityEngine {
 		}
 
 		public void SetActive(bool value) {
-			if (active == value) return;
 			bool was = activeInHierarchy;
-			active = value;
+			activeSelf = value;
 			Engine.ActiveChanged(this, was);
 		}
 
@@ -86,52 +80,31 @@ namespace UnityEngine {
 			return (T)(object)GetComponent(typeof(T));
 		}
 
-		/// <summary>Finds the component class by its name, e.g. "QuarterCircle".</summary>
+		/// <summary>The component whose class has that name, e.g. "QuarterCircle".</summary>
 		public Component GetComponent(string type) {
-			var t = Engine.FindType(type);
-			return t == null ? null : GetComponent(t);
+			return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
 		}
 
 		public Component[] GetComponents(Type type) {
 			return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 		}
 
-		public T[] GetComponents<T>() {
-			return GetComponents(typeof(T)).Cast<T>().ToArray();
-		}
-
 		public Component GetComponentInChildren(Type type) {
-			var found = new List<Component>();
-			Collect(type, false, found, true);
-			return found.FirstOrDefault();
+			return InChildren(type, false).FirstOrDefault();
 		}
 
 		public T GetComponentInChildren<T>() {
 			return (T)(object)GetComponentInChildren(typeof(T));
 		}
 
-		/// <summary>Depth first, this object included; inactive objects only when asked.</summary>
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) {
-			var found = new List<Component>();
-			Collect(type, includeInactive, found, false);
-			return found.ToArray();
-		}
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
-			return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
+			return InChildren(typeof(T), includeInactive).Cast<T>().ToArray();
 		}
 
-		void Collect(Type type, bool inactive, List<Component> found, bool one) {
-			if (!inactive && !activeInHierarchy) return;
-			foreach (var c in components)
-				if (!c.destroyed && type.IsInstanceOfType(c)) {
-					found.Add(c);
-					if (one) return;
-				}
-			foreach (var child in transform.children) {
-				child.gameObject.Collect(type, inactive, found, one);
-				if (one && found.Count > 0) return;
-			}
+		/// <summary>Depth first, this object included; inactive objects only when asked.</summary>
+		IEnumerable<Component> InChildren(Type type, bool inactive) {
+			if (!inactive && !activeInHierarchy) return Enumerable.Empty<Component>();
+			return GetComponents(type).Concat(transform.children.SelectMany(t => t.gameObject.InChildren(type, inactive)));
 		}
 
 		public Component GetComponentInParent(Type type) {
@@ -145,13 +118,9 @@ namespace UnityEngine {
 		}
 
 		/// <summary>Calls the named method (0 or 1 parameter) on every script of this object.</summary>
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
+		public void SendMessage(string methodName, object value = null) {
 			foreach (var c in components.ToArray())
 				if (c is MonoBehaviour mb && !mb.destroyed) Engine.Send(mb, methodName, value);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options) {
-			SendMessage(methodName, null, options);
 		}
 
 		public static GameObject Find(string name) {

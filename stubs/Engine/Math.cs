@@ -18,8 +18,6 @@ namespace UnityEngine {
 		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-
-		public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
 	}
 
 	public struct Vector3 {
@@ -45,16 +43,12 @@ namespace UnityEngine {
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z)); }
-		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z)); }
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
 		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
 		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
-
-		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
 	}
 
 	public struct Quaternion {
@@ -95,13 +89,10 @@ namespace UnityEngine {
 	}
 
 	public static class Mathf {
-		public const float PI = (float)Math.PI;
-		public const float Deg2Rad = PI / 180f;
-		public const float Rad2Deg = 180f / PI;
+		public const float Deg2Rad = (float)Math.PI / 180f;
+		public const float Rad2Deg = 180f / (float)Math.PI;
 
 		public static float Abs(float f) { return Math.Abs(f); }
-		public static int Abs(int i) { return Math.Abs(i); }
-		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
@@ -116,7 +107,6 @@ namespace UnityEngine {
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
-		public static bool Approximately(float a, float b) { return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1e-45f * 8); }
 	}
 
 	public struct Color {
@@ -136,8 +126,6 @@ namespace UnityEngine {
 
 		public static implicit operator Color32(Color c) { return new Color32(Byte(c.r), Byte(c.g), Byte(c.b), Byte(c.a)); }
 		static byte Byte(float f) { return (byte)Math.Round(Mathf.Clamp01(f) * 255f); }
-
-		public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
 	}
 
 	public struct Color32 {
@@ -151,8 +139,6 @@ namespace UnityEngine {
 		}
 
 		public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
-
-		public override string ToString() { return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a); }
 	}
 
 	public struct Rect {
@@ -195,7 +181,7 @@ namespace UnityEngine {
 
 		public bool Raycast(Ray ray, out float enter) {
 			float along = Vector3.Dot(ray.direction, normal);
-			if (Mathf.Approximately(along, 0)) {
+			if (along == 0) {
 				enter = 0;
 				return false;
 			}
@@ -205,42 +191,36 @@ namespace UnityEngine {
 	}
 
 	public static class Random {
-		static int current;
-		static System.Random generator = new System.Random();
-
-		public static int seed { get { return current; } set { current = value; generator = new System.Random(value); } }
+		static readonly System.Random generator = new System.Random();
 
 		/// <summary>The maximum is excluded.</summary>
 		public static int Range(int min, int max) { return min >= max ? min : generator.Next(min, max); }
 	}
 
 	public struct Keyframe {
-		public float time, value, inTangent, outTangent;
+		public float time, value;
 
-		public Keyframe(float time, float value, float inTangent = 0, float outTangent = 0) {
+		public Keyframe(float time, float value) {
 			this.time = time;
 			this.value = value;
-			this.inTangent = inTangent;
-			this.outTangent = outTangent;
 		}
 	}
 
 	public class AnimationCurve {
-		public Keyframe[] keys;
+		readonly Keyframe[] keys;
 
 		public AnimationCurve(params Keyframe[] keys) {
 			this.keys = keys;
 		}
 
-		/// <summary>Hermite between the keys, clamped outside them.</summary>
+		/// <summary>Hermite with flat tangents between the keys, clamped outside them.</summary>
 		public float Evaluate(float time) {
-			if (keys.Length == 0) return 0;
 			if (time <= keys[0].time) return keys[0].value;
 			for (int i = 1; i < keys.Length; i++) {
 				Keyframe a = keys[i - 1], b = keys[i];
 				if (time > b.time) continue;
-				float dt = b.time - a.time, s = (time - a.time) / dt, s2 = s * s, s3 = s2 * s;
-				return (2 * s3 - 3 * s2 + 1) * a.value + (s3 - 2 * s2 + s) * dt * a.outTangent + (-2 * s3 + 3 * s2) * b.value + (s3 - s2) * dt * b.inTangent;
+				float s = (time - a.time) / (b.time - a.time), s2 = s * s, s3 = s2 * s;
+				return (2 * s3 - 3 * s2 + 1) * a.value + (-2 * s3 + 3 * s2) * b.value;
 			}
 			return keys[keys.Length - 1].value;
 		}

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: the base of every engine object, its null rule, Destroy and Instantiate.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -9,10 +8,9 @@ namespace UnityEngine {
 	public class Object {
 		static int lastId;
 		int id = ++lastId;
-		string objectName = "";
 		internal bool destroyed;
 
-		public virtual string name { get { return objectName; } set { objectName = value; } }
+		public virtual string name { get; set; } = "";
 
 		public int GetInstanceID() {
 			return id;
@@ -45,10 +43,6 @@ namespace UnityEngine {
 			return id;
 		}
 
-		public override string ToString() {
-			return name + " (" + GetType().Name + ")";
-		}
-
 		public static void Destroy(Object obj, float t = 0) {
 			Engine.Destroy(obj, t);
 		}
@@ -59,11 +53,22 @@ namespace UnityEngine {
 		}
 
 		public static Object Instantiate(Object original) {
-			return Clone(original, null, Quaternion.identity);
+			var t = ((GameObject)original).transform;
+			return Instantiate(original, t.position, t.rotation);
 		}
 
+		/// <summary>Copies a GameObject hierarchy with every field of its components, references inside it pointing into the copy.</summary>
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			return Clone(original, position, rotation);
+			var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+			var root = Copy((GameObject)original, map);
+			foreach (var pair in map.ToArray())
+				if (pair.Key is Component)
+					foreach (var field in Fields(pair.Key.GetType()))
+						field.SetValue(pair.Value, Map(field.GetValue(pair.Key), map));
+			root.transform.localPosition = position;
+			root.transform.localRotation = rotation;
+			if (root.activeInHierarchy) Engine.Enable(root);
+			return root;
 		}
 
 		public static Object[] FindObjectsOfType(Type type) {
@@ -76,30 +81,8 @@ namespace UnityEngine {
 
 		static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
-		/// <summary>Copies a GameObject hierarchy with every field of its components, references inside it pointing into the copy.</summary>
-		static Object Clone(Object original, Vector3? position, Quaternion rotation) {
-			var source = original as GameObject ?? (original as Component)?.gameObject;
-			if (source == null) {
-				var copy = (Object)original.MemberwiseClone();
-				copy.id = ++lastId;
-				return copy;
-			}
-			var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-			var root = Copy(source, map);
-			foreach (var pair in map.ToArray())
-				if (pair.Key is Component)
-					foreach (var field in Fields(pair.Key.GetType()))
-						field.SetValue(pair.Value, Map(field.GetValue(pair.Key), map));
-			var t = root.transform;
-			t.localPosition = position ?? source.transform.position;
-			t.localRotation = position.HasValue ? rotation : source.transform.rotation;
-			if (root.activeInHierarchy) Engine.Enable(root);
-			return map[original];
-		}
-
 		static GameObject Copy(GameObject source, Dictionary<Object, Object> map) {
-			var go = new GameObject(source.name, false) { tag = source.tag, layer = source.layer };
-			go.active = source.active;
+			var go = new GameObject(source.name, false) { tag = source.tag, layer = source.layer, activeSelf = source.activeSelf };
 			map[source] = go;
 			foreach (var c in source.components)
 				if (!c.destroyed) map[c] = go.Attach((Component)Activator.CreateInstance(c.GetType(), true));
@@ -121,30 +104,16 @@ namespace UnityEngine {
 			return fields;
 		}
 
+		/// <summary>References into the copied hierarchy are redirected; arrays are copied.</summary>
 		static object Map(object value, Dictionary<Object, Object> map) {
-			switch (value) {
-				case Object o:
-					return map.TryGetValue(o, out var copy) ? copy : o;
-				case Array array:
-					var newArray = (Array)array.Clone();
-					if (!array.GetType().GetElementType().IsValueType)
-						for (int i = 0; i < array.Length; i++) newArray.SetValue(Map(array.GetValue(i), map), i);
-					return newArray;
-				case IList list when list.GetType().IsGenericType && list.GetType().GetGenericTypeDefinition() == typeof(List<>):
-					var newList = (IList)Activator.CreateInstance(list.GetType());
-					foreach (var item in list) newList.Add(Map(item, map));
-					return newList;
-				case Events.UnityEventBase e:
-					return e.Copy(d => d.Target is Object target && map.TryGetValue(target, out var newTarget) ? Delegate.CreateDelegate(d.GetType(), newTarget, d.Method) : d);
-				default:
-					return value;
-			}
+			if (value is Object o) return map.TryGetValue(o, out var copy) ? copy : o;
+			if (!(value is Array array)) return value;
+			var newArray = (Array)array.Clone();
+			for (int i = 0; i < array.Length; i++) newArray.SetValue(Map(array.GetValue(i), map), i);
+			return newArray;
 		}
 	}
 
 	public class ScriptableObject : Object {
-		public static ScriptableObject CreateInstance(Type type) {
-			return (ScriptableObject)Activator.CreateInstance(type, true);
-		}
 	}
 }

@@ -7,20 +7,13 @@ namespace UnityEngine {
 	}
 
 	public class SphereCollider : Collider {
-		public Vector3 center;
 		public float radius = 0.5f;
-	}
-
-	public class BoxCollider : Collider {
-		public Vector3 center;
-		public Vector3 size = Vector3.one;
 	}
 
 	public class Collider2D : Behaviour {
 	}
 
 	public class CircleCollider2D : Collider2D {
-		public Vector2 offset;
 		public float radius = 0.5f;
 	}
 
@@ -76,56 +69,18 @@ namespace UnityEngine {
 					if (script is MonoBehaviour mb && mb.awoken && !mb.destroyed) Engine.Send(mb, message, other);
 		}
 
+		/// <summary>Spheres in 3D, circles in the xy plane; the radius grows with the largest scale.</summary>
 		static bool Overlap(Component a, Component b) {
-			if (a is CircleCollider2D ca && b is CircleCollider2D cb) {
-				Vector2 d = ca.transform.TransformPoint(ca.offset) - cb.transform.TransformPoint(cb.offset);
-				return d.sqrMagnitude < Sqr(ca.radius * MaxScale(ca) + cb.radius * MaxScale(cb));
-			}
-			if (a is SphereCollider sa && b is SphereCollider sb)
-				return (Center(sa) - Center(sb)).sqrMagnitude < Sqr(Radius(sa) + Radius(sb));
-			if (a is BoxCollider ba && b is BoxCollider bb) {
-				Bounds(ba, out var minA, out var maxA);
-				Bounds(bb, out var minB, out var maxB);
-				return minA.x < maxB.x && minB.x < maxA.x && minA.y < maxB.y && minB.y < maxA.y && minA.z < maxB.z && minB.z < maxA.z;
-			}
-			return a is BoxCollider box ? SphereBox((SphereCollider)b, box) : SphereBox((SphereCollider)a, (BoxCollider)b);
+			var d = a.transform.position - b.transform.position;
+			if (a is Collider2D) d.z = 0;
+			float r = Radius(a) + Radius(b);
+			return d.sqrMagnitude < r * r;
 		}
 
-		static bool SphereBox(SphereCollider s, BoxCollider box) {
-			var c = Center(s);
-			var local = box.transform.InverseTransformPoint(c) - box.center;
-			var half = box.size * 0.5f;
-			var closest = new Vector3(Mathf.Clamp(local.x, -half.x, half.x), Mathf.Clamp(local.y, -half.y, half.y), Mathf.Clamp(local.z, -half.z, half.z));
-			return (box.transform.TransformPoint(box.center + closest) - c).sqrMagnitude < Sqr(Radius(s));
-		}
-
-		static void Bounds(BoxCollider box, out Vector3 min, out Vector3 max) {
-			min = Vector3.one * float.MaxValue;
-			max = -min;
-			for (int i = 0; i < 8; i++) {
-				var corner = Vector3.Scale(box.size * 0.5f, new Vector3((i & 1) * 2 - 1, (i & 2) - 1, (i & 4) / 2 - 1));
-				var p = box.transform.TransformPoint(box.center + corner);
-				min = Vector3.Min(min, p);
-				max = Vector3.Max(max, p);
-			}
-		}
-
-		static Vector3 Center(SphereCollider s) {
-			return s.transform.TransformPoint(s.center);
-		}
-
-		static float Radius(SphereCollider s) {
-			return s.radius * MaxScale(s);
-		}
-
-		static float MaxScale(Component c) {
+		static float Radius(Component c) {
 			var s = c.transform.lossyScale;
 			float m = Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y));
-			return c is Collider2D ? m : Mathf.Max(m, Mathf.Abs(s.z));
-		}
-
-		static float Sqr(float f) {
-			return f * f;
+			return c is CircleCollider2D circle ? circle.radius * m : ((SphereCollider)c).radius * Mathf.Max(m, Mathf.Abs(s.z));
 		}
 	}
 }

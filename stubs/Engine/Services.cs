@@ -40,11 +40,11 @@ namespace UnityEngine {
 	}
 
 	public static class Screen {
-		public static int width { get; set; } = 1080;
-		public static int height { get; set; } = 1920;
+		public static int width { get { return 1080; } }
+		public static int height { get { return 1920; } }
 	}
 
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 
 	public static class Input {
 		/// <summary>True while the host holds the key (Engine.PressKey).</summary>
@@ -67,7 +67,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, Small = 2 }
+	public enum AndroidActivityIndicatorStyle { Small = 2 }
 
 	public static class Handheld {
 		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) {
@@ -94,7 +94,6 @@ namespace UnityEngine {
 	}
 
 	public static class Resources {
-		/// <summary>What the host registered (Engine.RegisterResource), else a ScriptableObject read from Engine.DataPath.</summary>
 		public static Object Load(string path, Type systemTypeInstance) {
 			return Engine.LoadResource(path, systemTypeInstance);
 		}
@@ -122,7 +121,7 @@ namespace UnityEngine {
 	/// <summary>A sign-in stand-in: the local user signs in on a later frame; each call logs one line.</summary>
 	public static class Social {
 		sealed class LocalUser : ILocalUser {
-			public bool authenticated { get; set; }
+			public bool authenticated;
 
 			public void Authenticate(Action<bool> callback) {
 				Debug.Log("Social: authenticate the local user");
@@ -135,8 +134,7 @@ namespace UnityEngine {
 
 		sealed class Achievement : IAchievement {
 			public string id { get; set; }
-			public double percentCompleted { get; set; }
-			public bool completed { get { return percentCompleted >= 100; } }
+			public bool completed { get; set; }
 		}
 
 		static LocalUser user = new LocalUser();
@@ -146,8 +144,8 @@ namespace UnityEngine {
 
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) {
 			Debug.Log("Social: report progress " + achievementID + " " + progress);
-			if (user.authenticated) achievements[achievementID] = new Achievement { id = achievementID, percentCompleted = progress };
 			bool ok = user.authenticated;
+			if (ok) achievements[achievementID] = new Achievement { id = achievementID, completed = progress >= 100 };
 			Engine.Later(() => callback?.Invoke(ok));
 		}
 
@@ -205,18 +203,16 @@ namespace UnityEngine {
 namespace UnityEngine.SocialPlatforms {
 	public interface ILocalUser {
 		void Authenticate(Action<bool> callback);
-		bool authenticated { get; }
 	}
 
 	public interface IAchievement {
-		string id { get; set; }
-		double percentCompleted { get; set; }
+		string id { get; }
 		bool completed { get; }
 	}
 }
 
 namespace UnityEngine.iOS {
-	public enum DeviceGeneration { Unknown, iPhone4, iPhone4S, iPhone5, iPad2Gen, iPad3Gen, iPadMini1Gen }
+	public enum DeviceGeneration { Unknown }
 }
 
 namespace AOT {

@@ -15,23 +15,22 @@ namespace UnityEngine {
 		internal Transform Root { get { return parentT == null ? this : parentT.Root; } }
 
 		/// <summary>Setting it keeps the world position, rotation and scale.</summary>
-		public Transform parent { get { return parentT; } set { SetParent(value); } }
-
-		public void SetParent(Transform value, bool worldPositionStays = true) {
-			if (ReferenceEquals(parentT, value)) return;
-			var pos = position;
-			var rot = rotation;
-			var scale = lossyScale;
-			bool was = gameObject.activeInHierarchy;
-			parentT?.children.Remove(this);
-			parentT = value;
-			value?.children.Add(this);
-			if (worldPositionStays) {
+		public Transform parent {
+			get { return parentT; }
+			set {
+				if (ReferenceEquals(parentT, value)) return;
+				var pos = position;
+				var rot = rotation;
+				var scale = lossyScale;
+				bool was = gameObject.activeInHierarchy;
+				parentT?.children.Remove(this);
+				parentT = value;
+				value?.children.Add(this);
 				position = pos;
 				rotation = rot;
 				localScale = Divide(scale, value == null ? Vector3.one : value.lossyScale);
+				Engine.ActiveChanged(gameObject, was);
 			}
-			Engine.ActiveChanged(gameObject, was);
 		}
 
 		public Vector3 position {

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: the UI components and UnityEvent, which draw nothing but keep their values and call their listeners.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events {
@@ -7,33 +6,27 @@ namespace UnityEngine.Events {
 
 	public delegate void UnityAction<T0>(T0 arg0);
 
-	public abstract class UnityEventBase {
-		protected List<Delegate> calls = new List<Delegate>();
+	public class UnityEvent {
+		readonly List<UnityAction> calls = new List<UnityAction>();
 
-		internal UnityEventBase Copy(Converter<Delegate, Delegate> map) {
-			var copy = (UnityEventBase)MemberwiseClone();
-			copy.calls = calls.ConvertAll(map);
-			return copy;
-		}
-	}
-
-	public class UnityEvent : UnityEventBase {
 		public void AddListener(UnityAction call) {
 			calls.Add(call);
 		}
 
 		public void Invoke() {
-			foreach (UnityAction call in calls.ToArray()) call();
+			foreach (var call in calls.ToArray()) call();
 		}
 	}
 
-	public class UnityEvent<T0> : UnityEventBase {
+	public class UnityEvent<T0> {
+		readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+
 		public void AddListener(UnityAction<T0> call) {
 			calls.Add(call);
 		}
 
 		public void Invoke(T0 arg0) {
-			foreach (UnityAction<T0> call in calls.ToArray()) call(arg0);
+			foreach (var call in calls.ToArray()) call(arg0);
 		}
 	}
 }
@@ -58,13 +51,8 @@ namespace UnityEngine.UI {
 	}
 
 	public class Selectable : MonoBehaviour {
-		[SerializeField] Image targetImage;
-
-		/// <summary>The Image it tints: the one set, else the one on its object.</summary>
-		public Image image {
-			get { return targetImage != null ? targetImage : GetComponent<Image>(); }
-			set { targetImage = value; }
-		}
+		/// <summary>The Image on its object, which it tints.</summary>
+		public Image image { get { return GetComponent<Image>(); } }
 	}
 
 	/// <summary>The host clicks it with onClick.Invoke().</summary>

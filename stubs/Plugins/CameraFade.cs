@@ -9,8 +9,7 @@ public static class CameraFade {
 			left -= Time.unscaledDeltaTime;
 			if (left > 0)
 				return true;
-			if (onComplete != null)
-				onComplete();
+			onComplete?.Invoke();
 			return false;
 		});
 	}

@@ -8,7 +8,6 @@ public static class ES2 {
 	}
 
 	public static void Save(string value, string key) {
-		Directory.CreateDirectory(Application.persistentDataPath);
 		File.WriteAllText(FileOf(key), value);
 	}
 

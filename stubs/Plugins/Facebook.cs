@@ -10,32 +10,25 @@ namespace Facebook.Unity {
 	}
 
 	public static class FB {
-		static bool loggedIn;
-		static Texture2D picture;
+		static readonly Texture2D picture = new Texture2D(1, 1);
 
 		static FB() {
 			Engine.Resetting += () => {
-				loggedIn = false;
+				IsLoggedIn = false;
 				Friends.Clear();
 			};
 		}
 
-		public static bool IsLoggedIn {
-			get { return loggedIn; }
-		}
+		public static bool IsLoggedIn { get; private set; }
 
 		/// <summary>"Player" while logged in, else null.</summary>
 		public static string UserName {
-			get { return loggedIn ? "Player" : null; }
+			get { return IsLoggedIn ? "Player" : null; }
 		}
 
 		/// <summary>A blank texture while logged in, else null.</summary>
 		public static Texture2D ProfilePicture {
-			get {
-				if (loggedIn && picture == null)
-					picture = new Texture2D(1, 1, TextureFormat.RGB24, false);
-				return loggedIn ? picture : null;
-			}
+			get { return IsLoggedIn ? picture : null; }
 		}
 
 		public static List<FBFriend> Friends { get; } = new List<FBFriend>();
@@ -44,13 +37,13 @@ namespace Facebook.Unity {
 		public static void LogIn(Action<bool> callback) {
 			Debug.Log("FB: log in");
 			Engine.Later(() => {
-				loggedIn = true;
+				IsLoggedIn = true;
 				callback?.Invoke(true);
 			});
 		}
 
 		public static void LogOut() {
-			loggedIn = false;
+			IsLoggedIn = false;
 			Debug.Log("FB: logged out");
 		}
 

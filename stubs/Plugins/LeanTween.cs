@@ -8,7 +8,7 @@ public enum LeanTweenType { linear, easeOutBack, easeInExpo }
 /// <summary>One running tween; the setters chain on it right after it is started.</summary>
 public class LTDescr {
 	internal GameObject target;
-	internal bool isAlpha, done;
+	internal bool isAlpha;
 	internal Func<Vector3> get;
 	internal Action<Vector3> set;
 	internal Vector3 from, to;
@@ -38,10 +38,11 @@ public class LTDescr {
 		return this;
 	}
 
+	/// <summary>Ends when done, cancelled or its object is destroyed.</summary>
 	internal bool Tick() {
-		if (!done && get != null && target == null)
-			LeanTween.Drop(this);
-		if (done)
+		if (get != null && target == null)
+			LeanTween.running.Remove(this);
+		if (!LeanTween.running.Contains(this))
 			return false;
 		float dt = unscaled ? Time.unscaledDeltaTime : Time.deltaTime;
 		if (delay > 0) {
@@ -59,9 +60,8 @@ public class LTDescr {
 			set(from + (to - from) * Ease(t));
 		if (t < 1)
 			return true;
-		LeanTween.Drop(this);
-		if (onComplete != null)
-			onComplete();
+		LeanTween.running.Remove(this);
+		onComplete?.Invoke();
 		return false;
 	}
 
@@ -79,17 +79,15 @@ public class LTDescr {
 }
 
 public static class LeanTween {
-	static readonly List<LTDescr> running = new List<LTDescr>();
+	internal static readonly List<LTDescr> running = new List<LTDescr>();
 
 	static LeanTween() {
 		Engine.Resetting += running.Clear;
 	}
 
-	/// <summary>Fades the object's SpriteRenderer colour, else its Renderer's material colour, else its TextMesh colour. The last alpha tween started on an object wins.</summary>
+	/// <summary>Fades the SpriteRenderer, else the Renderer's material, else the TextMesh; it replaces an earlier alpha tween on the object.</summary>
 	public static LTDescr alpha(GameObject gameObject, float to, float time) {
-		if (gameObject == null)
-			return new LTDescr();
-		running.RemoveAll(d => d.isAlpha && (object)d.target == gameObject && Stop(d));
+		running.RemoveAll(d => d.isAlpha && (object)d.target == gameObject);
 		var descr = new LTDescr { isAlpha = true, get = () => new Vector3(GetAlpha(gameObject), 0, 0), set = v => SetAlpha(gameObject, v.x), to = new Vector3(to, 0, 0) };
 		return Start(descr, gameObject, time);
 	}
@@ -107,7 +105,7 @@ public static class LeanTween {
 
 	/// <summary>Moves the anchoredPosition.</summary>
 	public static LTDescr move(RectTransform rectTransform, Vector2 to, float time) {
-		var descr = new LTDescr { get = () => rectTransform.anchoredPosition, set = v => rectTransform.anchoredPosition = new Vector2(v.x, v.y), to = to };
+		var descr = new LTDescr { get = () => rectTransform.anchoredPosition, set = v => rectTransform.anchoredPosition = v, to = to };
 		return Start(descr, rectTransform.gameObject, time);
 	}
 
@@ -117,7 +115,7 @@ public static class LeanTween {
 
 	/// <summary>Drops every tween on the object without calling its completion.</summary>
 	public static void cancel(GameObject gameObject) {
-		running.RemoveAll(d => (object)d.target == gameObject && Stop(d));
+		running.RemoveAll(d => (object)d.target == gameObject);
 	}
 
 	static LTDescr Start(LTDescr descr, GameObject target, float time) {
@@ -126,16 +124,6 @@ public static class LeanTween {
 		running.Add(descr);
 		Engine.EveryFrame(descr.Tick);
 		return descr;
-	}
-
-	static bool Stop(LTDescr descr) {
-		descr.done = true;
-		return true;
-	}
-
-	internal static void Drop(LTDescr descr) {
-		descr.done = true;
-		running.Remove(descr);
 	}
 
 	static float GetAlpha(GameObject go) {
@@ -153,18 +141,16 @@ public static class LeanTween {
 		var sprite = go.GetComponent<SpriteRenderer>();
 		var renderer = go.GetComponent<Renderer>();
 		var text = go.GetComponent<TextMesh>();
-		if (sprite != null) {
-			Color c = sprite.color;
-			c.a = a;
-			sprite.color = c;
-		} else if (renderer != null) {
-			Color c = renderer.material.color;
-			c.a = a;
-			renderer.material.color = c;
-		} else if (text != null) {
-			Color c = text.color;
-			c.a = a;
-			text.color = c;
-		}
+		if (sprite != null)
+			sprite.color = WithAlpha(sprite.color, a);
+		else if (renderer != null)
+			renderer.material.color = WithAlpha(renderer.material.color, a);
+		else if (text != null)
+			text.color = WithAlpha(text.color, a);
+	}
+
+	static Color WithAlpha(Color c, float a) {
+		c.a = a;
+		return c;
 	}
 }

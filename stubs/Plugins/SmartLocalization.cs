@@ -1,4 +1,5 @@
 // Replacement for the SmartLocalization plug-in: a language manager that loads the plain text language files ("key=value" lines) shipped under Resources/Localization.
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -13,17 +14,12 @@ namespace SmartLocalization {
 		}
 	}
 
-	public delegate void ChangeLanguageEventHandler(LanguageManager thisLanguageManager);
-
-	/// <summary>
-	/// Lives on a DontDestroyOnLoad object and starts with "en" loaded. A language is supported when its file
-	/// &lt;Engine.DataPath&gt;/Localization/&lt;code&gt;.txt exists. Lines starting with # are comments; \n in a value is a line break.
-	/// </summary>
+	/// <summary>Lives on a DontDestroyOnLoad object with "en" loaded. A language is supported when DataPath/Localization/&lt;code&gt;.txt exists.</summary>
 	public class LanguageManager : MonoBehaviour {
 		static LanguageManager instance;
 		Dictionary<string, string> texts;
 
-		public event ChangeLanguageEventHandler OnChangeLanguage;
+		public event Action<LanguageManager> OnChangeLanguage;
 
 		public SmartCultureInfo CurrentlyLoadedCulture { get; private set; }
 
@@ -48,7 +44,7 @@ namespace SmartLocalization {
 		}
 
 		static bool IsSupported(string code) {
-			return !string.IsNullOrEmpty(code) && File.Exists(FileOf(code));
+			return File.Exists(FileOf(code));
 		}
 
 		public bool IsLanguageSupported(SmartCultureInfo culture) {
@@ -68,12 +64,11 @@ namespace SmartLocalization {
 			OnChangeLanguage?.Invoke(this);
 		}
 
-		/// <summary>The key itself when the loaded language lacks it.</summary>
 		public string GetTextValue(string key) {
-			string value;
-			return texts.TryGetValue(key, out value) ? value : key;
+			return texts.GetValueOrDefault(key, key);
 		}
 
+		/// <summary>"key=value" lines; # starts a comment; \n in a value is a line break.</summary>
 		void Load(string code) {
 			texts = new Dictionary<string, string>();
 			foreach (string line in File.ReadAllLines(FileOf(code))) {

@@ -1,20 +1,20 @@
-// Stand-in for the SoundManager sound service: clips loaded by name are blank placeholders and nothing is heard; each sound played logs one line, and the mute states are kept.
+// Stand-in for the SoundManager sound service: clips loaded by name are blank placeholders and nothing is heard; each sound played logs one line, and the sound effects' mute state is kept.
 using System;
 using UnityEngine;
 
 public enum SoundDuckingSetting { DoNotDuck }
 
 public class SoundManager {
-	static bool musicMuted, sfxMuted;
+	static bool sfxMuted;
 
 	static SoundManager() {
-		Engine.Resetting += () => musicMuted = sfxMuted = false;
+		Engine.Resetting += () => sfxMuted = false;
 	}
 
 	public static SoundManager Instance { get; } = new SoundManager();
 
 	public static AudioClip Load(string name) {
-		return AudioClip.Create(name, 1, 1, 44100, false);
+		return new AudioClip { name = name };
 	}
 
 	public static void PlaySFX(string name) {
@@ -41,15 +41,14 @@ public class SoundManager {
 	}
 
 	public static bool MuteMusic(bool mute) {
-		musicMuted = mute;
 		Debug.Log("SoundManager: music " + (mute ? "muted" : "on"));
-		return musicMuted;
+		return mute;
 	}
 
 	public static bool MuteSFX(bool mute) {
 		sfxMuted = mute;
 		Debug.Log("SoundManager: sound effects " + (mute ? "muted" : "on"));
-		return sfxMuted;
+		return mute;
 	}
 
 	static void Played(string name) {

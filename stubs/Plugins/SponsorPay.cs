@@ -15,9 +15,8 @@ namespace SponsorPay {
 		public event Action<string> OnInterstitialStatusCloseReceived;
 		public event Action<string> OnInterstitialStatusErrorReceived;
 
-		public string Start(string appId, string userId, string securityToken) {
+		public void Start(string appId, string userId, string securityToken) {
 			Log("started for app " + appId);
-			return appId;
 		}
 
 		public void EnableLogging(bool enabled) {

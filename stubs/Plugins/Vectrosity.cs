@@ -13,11 +13,9 @@ namespace Vectrosity {
 	/// An empty list passed in sets by its capacity how many points the Make calls produce.
 	/// </summary>
 	public class VectorLine {
-		public string name;
 		public List<Vector3> points3;
 		public float lineWidth;
 		public LineType lineType;
-		public Joins joins;
 		public Transform drawTransform;
 		public Material material;
 		public Texture texture;
@@ -28,11 +26,9 @@ namespace Vectrosity {
 		int pointCount;
 
 		public VectorLine(string name, List<Vector3> points, float width, LineType lineType, Joins joins) {
-			this.name = name;
 			points3 = points;
 			lineWidth = width;
 			this.lineType = lineType;
-			this.joins = joins;
 			pointCount = points.Count > 0 ? points.Count : points.Capacity;
 		}
 
