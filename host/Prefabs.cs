@@ -36,8 +36,12 @@ public static class Prefabs {
 		Trigger(go, 0.5f);
 		GameObject rendered = Child(go, "Rendered", typeof(SpriteRenderer));
 		GameObject counter = Child(go, "Counter", typeof(TextMesh));
-		// Starts large so the drop point's checkpoint counts at once, then shrinks (OrbitChecker).
-		Trigger(Child(go, "OrbitChecker", typeof(SphereCollider), typeof(OrbitChecker)), 1.5f);
+		// Starts as large as the sphere's own collider, so the drop point's checkpoint counts at once
+		// and no neighbour it does not touch crashes it, then shrinks (OrbitChecker).
+		Trigger(Child(go, "OrbitChecker", typeof(SphereCollider), typeof(OrbitChecker)), 0.5f);
+		// The 2D body an Obstacle destroys.
+		GameObject body = Child(go, "Body2D", typeof(CircleCollider2D));
+		body.tag = "Spherical2D";
 		Spherical spherical = go.AddComponent<Spherical>();
 		spherical.Colors = new Color32[] { new Color32(240, 90, 90, 255), new Color32(90, 160, 240, 255), new Color32(250, 200, 60, 255) };
 		spherical.RenderedObject = rendered;

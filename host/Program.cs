@@ -86,6 +86,15 @@ public static class Commands {
 			case "click":
 				Click(Find(words[1]), words[2].Split(new[] { ' ' }, 2));
 				break;
+			case "press":
+				Button button = Find(words[1]).GetComponent<Button>();
+				if(button == null || !button.isActiveAndEnabled)
+					throw new ArgumentException("no button to press at " + words[1]);
+				button.onClick.Invoke();
+				break;
+			case "pause":
+				Engine.Pause(bool.Parse(words[1]));
+				break;
 			case "key":
 				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1]);
 				Engine.PressKey(key);
@@ -132,7 +141,7 @@ public static class Commands {
 	}
 
 	/// <summary>
-	/// A button's call: `Component.Method` with at most one argument.
+	/// A button's call: `Component.Method` (an instance or static method) with at most one argument.
 	/// </summary>
 	static void Click(GameObject target, string[] call) {
 		string[] names = call[0].Split('.');
@@ -140,7 +149,7 @@ public static class Commands {
 		if(component == null)
 			throw new ArgumentException(target.name + " has no " + names[0]);
 		int count = call.Length - 1;
-		MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+		MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
 			.Where(m => m.Name == names[1] && m.GetParameters().Length >= count && m.GetParameters().Skip(count).All(p => p.IsOptional))
 			.OrderBy(m => m.GetParameters().Length).First();
 		object[] arguments = method.GetParameters().Select((p, i) => i < count ? Value(call[1], p.ParameterType) : p.DefaultValue).ToArray();
@@ -160,7 +169,7 @@ public static class Commands {
 	}
 
 	/// <summary>
-	/// Prints the object and its children: active state, texts and values.
+	/// Prints the object and its children: active state, texts (with the size of a rescaled one) and values.
 	/// </summary>
 	static void Show(Transform transform, string indent) {
 		StringBuilder line = new StringBuilder(indent + transform.name);
@@ -169,6 +178,8 @@ public static class Commands {
 		Text text = transform.GetComponent<Text>();
 		if(text != null)
 			line.Append(" \"" + text.text + "\"");
+		if(text != null && transform.GetComponent<UITextRescaler>() != null)
+			line.Append(" size " + text.fontSize);
 		TextMesh mesh = transform.GetComponent<TextMesh>();
 		if(mesh != null)
 			line.Append(" \"" + mesh.text + "\"");

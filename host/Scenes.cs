@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -16,6 +17,7 @@ public static class Setup {
 		_registered = true;
 		Prefabs.Register();
 		Scenes.Register();
+		Scenes.Catalogue();
 		Levels.Register();
 	}
 }
@@ -33,12 +35,22 @@ public static class Scenes {
 	}
 
 	static void Map() {
+		// The first scene holds the Orbit object, which initialises Orbit and lives on; a later Map's copy goes as a duplicate.
+		new GameObject("Orbit", typeof(OrbitSDK.Orbit));
 		Ui("Blocker", null, typeof(Image));
 		GameObject startView = Ui("StartView", null, typeof(CanvasGroup));
-		Label(Button(startView, "PlayButton").gameObject, "Text", "Map.Play");
+		Text play = Label(Button(startView, "PlayButton").gameObject, "Text", "Map.Play");
+		play.gameObject.AddComponent<UITextRescaler>().scaleToLanguage = new[] { new UITextRescaler.ScaleToLanguage { language = "de", fontSize = 12 } };
 		// OpenMap gets the map's Animator as its argument.
-		GameObject scrollView = Ui("ScrollView", Ui("Map", null, typeof(Animator)), typeof(ScrollRect));
+		GameObject map = Ui("Map", null, typeof(Animator), typeof(MapSFX));
+		GameObject scrollView = Ui("ScrollView", map, typeof(ScrollRect));
 		GameObject content = Ui("Content", scrollView);
+		MapSFX sfx = map.GetComponent<MapSFX>();
+		sfx.SFXName = "waterfall";
+		sfx.ScrollView = scrollView.GetComponent<ScrollRect>();
+		sfx.Loop = true;
+		sfx.StartPlayingAt = 0.2f;
+		sfx.StopPlayingAt = 0.6f;
 		new GameObject("Particles").tag = "Particles";
 		UnlockLevelView unlockView = UnlockView();
 		for(int number = 1; number <= 105; number++)
@@ -66,7 +78,7 @@ public static class Scenes {
 	}
 
 	static void Node(string name, GameObject content, UnlockLevelView unlockView) {
-		GameObject node = Ui(name, content, typeof(Image), typeof(Button), typeof(MapLevelView));
+		GameObject node = Ui(name, content, typeof(Image), typeof(Button), typeof(MapLevelView), typeof(ButtonSFX));
 		MapLevelView view = node.GetComponent<MapLevelView>();
 		view.NumberText = Label(node, "Number");
 		view.Stars = new GameObject[] { Ui("Star1", node), Ui("Star2", node), Ui("Star3", node) };
@@ -104,6 +116,10 @@ public static class Scenes {
 		view.ButtonVideoAds = Button(view.gameObject, "VideoButton");
 		view.ButtonBestOffer = Button(view.gameObject, "BestOfferButton");
 		view.ButtonRemoveAds = Button(view.gameObject, "RemoveAdsButton");
+		PurchaseButtonView price = Label(view.ButtonRemoveAds.gameObject, "Text").gameObject.AddComponent<PurchaseButtonView>();
+		price.LocalizationKey = "Modal.UnlockLevel.UnlockButton";
+		price.ProductSKU = view.productSKUs[4];
+		price.DefaultPrice = "2,99 €";
 	}
 
 	/// <summary>
@@ -121,6 +137,16 @@ public static class Scenes {
 			string prefix = id.Substring(0, id.Length - "removeads".Length);
 			return new[] { "coins1", "coins2", "coins3", "coins4", "removeads" }.Select(sku => prefix + sku).ToArray();
 		}
+	}
+
+	/// <summary>
+	/// The store's catalogue (made-up titles and prices), which the billing stand-in lists when the game asks.
+	/// </summary>
+	public static void Catalogue() {
+		string[] skus = Skus, titles = { "25 Coins", "100 Coins", "400 Coins", "1000 Coins", "Remove Ads" };
+		float[] prices = { 0.99f, 2.99f, 9.99f, 19.99f, 2.99f };
+		for(int i = 0; i < skus.Length; i++)
+			AndroidInAppPurchaseManager.RegisterProduct(new GoogleProductTemplate { SKU = skus[i], Title = titles[i], Price = prices[i], LocalizedPrice = "$" + prices[i].ToString(CultureInfo.InvariantCulture) });
 	}
 
 	static void Notifications() {

@@ -705,6 +705,11 @@ public class MapSceneManager : MonoBehaviour, IEventListener
 							break;
 						case "com.gameanalytics.hyspherical2.removeads":
 							break;
+						case "com.gameanalytics.hyspherical2.alllevels":
+							SaveManager.User.HasAllLevels = true;
+							SaveManager.Save();
+							RefreshMapLevels();
+							break;
 						default:
 							Debug.LogError("Unknown ID: " + hash["id"].ToString());
 							break;

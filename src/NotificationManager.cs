@@ -8,7 +8,7 @@ public class NotificationManager : MonoBehaviour {
 	static NotificationManager _instance = null;
 
 	Queue<KeyValuePair<string, NotificationStyle>> _queue = new Queue<KeyValuePair<string, NotificationStyle>>();
-	// Destroyed with its scene, it then reads as null, so a new message is shown at once.
+	// Destroyed with its scene, it then reads as null: the queue goes on at the next frame.
 	NotificationView _current;
 
 	public static NotificationManager Instance {
@@ -20,6 +20,11 @@ public class NotificationManager : MonoBehaviour {
 			}
 			return _instance;
 		}
+	}
+
+	void Update() {
+		if(_current == null && _queue.Count > 0)
+			ShowNextNotification();
 	}
 
 	public void ShowNotification(string message, NotificationStyle style) {

@@ -11,8 +11,8 @@ public class User {
 	const int BONUS_LEVELS = 25;
 
 	public string Version;
-	// Not filled by the constructor: Json.NET would add the loaded levels to it.
-	public List<Lvl> Levels;
+	// Json.NET adds the loaded levels to this list; a save without them is topped up (CreateJungleLevels).
+	public List<Lvl> Levels = new List<Lvl>();
 
 	public int Coins;
 	public bool RemoveAds;
@@ -38,6 +38,8 @@ public class User {
 	public bool PlaySound;
 	public float textureScale;
 	public bool hasBeenCalibrated;
+	/// <summary>Set by a paid all-levels purchase.</summary>
+	public bool HasAllLevels;
 
 	/// <summary>Normal levels with stars.</summary>
 	[JsonIgnore]
@@ -50,12 +52,6 @@ public class User {
 		get { return GetBonusLevels().Count(level => !level.Locked); }
 	}
 
-	/// <summary>True once no normal level is locked.</summary>
-	[JsonIgnore]
-	public bool HasAllLevels {
-		get { return GetNormalLevels().All(level => !level.Locked); }
-	}
-
 	public void Init() {
 		Version = SaveManager.VERSION;
 		NeedsTutorial = true;
@@ -65,7 +61,6 @@ public class User {
 		PlayMusic = true;
 		PlaySound = true;
 		textureScale = 3;
-		Levels = new List<Lvl>();
 		CreateJungleLevels();
 	}
 
@@ -116,8 +111,8 @@ public class User {
 	}
 
 	/// <summary>
-	/// The highest number of an unlocked normal level (0 for a new user). While a normal level is
-	/// still locked it stays below the last number, so the map's next node (index + 1) exists.
+	/// The highest number of an unlocked normal level (0 for a new user). Without the all-levels
+	/// purchase it stays below the last number, so the map's next node (index + 1) exists.
 	/// </summary>
 	public int GetCurrentLevelIndex() {
 		List<Lvl> levels = GetNormalLevels();

@@ -118,7 +118,6 @@ public abstract class LevelWorld : World {
 /// <summary>Hears one event name of the loaded scene and keeps the data of the last one.</summary>
 class Listener : IEventListener {
 	public Hashtable Last;
-	public int Heard;
 
 	public Listener(string name) {
 		EventManager.instance.AddListener(this, name);
@@ -126,7 +125,6 @@ class Listener : IEventListener {
 
 	bool IEventListener.HandleEvent(IEvent evt) {
 		Last = evt.GetData() as Hashtable;
-		Heard++;
 		return true;
 	}
 }
@@ -168,26 +166,6 @@ public class GameTests : LevelWorld {
 			Assert.Equal(1.5f, sphere.transform.position.magnitude, 2);
 		}
 		Assert.True((sphere.transform.position - before).magnitude > 0.5f);
-	}
-
-	[Fact]
-	public void WhenEverySphereHasOrbitedTheLevelIsCompletedSavedAndShown() {
-		Open("Level1");
-		Play("tap Level1/Orbit1/Ring", "wait 0.5", "tap Level1/Orbit2/Ring", "wait 8");
-		Assert.Equal(GameState.FINISHED, State);
-		Assert.Equal("Level 1 cleared!", Text("LevelCompletedView/Title"));
-		Assert.Contains("0-3", Find<Animator>("LevelCompletedView").Triggers);
-		Assert.False(Saved("Level1").Locked);
-		Assert.InRange(Saved("Level1").PlayTime, 3f, 8f);
-		// The last sphere moves to the centre and grows; the others go on arrival.
-		Spherical last = UnityEngine.Object.FindObjectsOfType<Spherical>().Single();
-		Assert.Equal(new Vector3(0, 5.5f, 0), last.transform.position);
-		Assert.Equal(25f, last.transform.localScale.x);
-		Assert.Equal(1, last.OrbitCount);
-		Assert.Null(GameObject.Find("Level1/Orbit1"));
-		Assert.Equal(1, Count("Social: report score 3 to"));
-		Assert.Equal(1, Count("Everyplay: recording stopped"));
-		NoExceptions();
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,8 +14,23 @@ public class LaunchTests : World {
 			"click TutorialView TutorialView.OnAnimationEvent TutorialScrubEnd", "wait 1",
 			"click Map/ScrollView/Content/MapLevel001 MapLevelView.ShowLevelStartView", "wait 3",
 			"tap Level1/Orbit1/Ring", "wait 0.5", "tap Level1/Orbit2/Ring", "wait 8");
-		Assert.Equal(3, SaveManager.User.GetLevel("Level1").Stars);
+		Lvl level1 = SaveManager.User.GetLevel("Level1");
+		Assert.Equal(3, level1.Stars);
+		Assert.False(level1.Locked);
+		Assert.InRange(level1.PlayTime, 3f, 8f);
 		Assert.Equal(3, SaveManager.User.Coins);
+		Assert.Equal(GameState.FINISHED, GameStateManager.Instance.State);
+		Assert.Equal("Level 1 cleared!", Text("LevelCompletedView/Title"));
+		Assert.Contains("0-3", Find<Animator>("LevelCompletedView").Triggers);
+		// The last sphere moves to the centre and grows; the others go on arrival.
+		Spherical last = Object.FindObjectsOfType<Spherical>().Single();
+		Assert.Equal(new Vector3(0, 5.5f, 0), last.transform.position);
+		Assert.Equal(25f, last.transform.localScale.x);
+		Assert.Equal(1, last.OrbitCount);
+		Assert.Null(GameObject.Find("Level1/Orbit1"));
+		Assert.Equal(1, Count("Social: report score 3 to"));
+		Assert.Equal(1, Count("Everyplay: recording stopped"));
+		Assert.DoesNotContain("Exception", Log);
 	}
 
 	[Fact]

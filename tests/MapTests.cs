@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Facebook.Unity;
-using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -62,8 +61,8 @@ public class MapTests : World {
 		Restart();
 		Saves.Write(user => {
 			Saves.OnMap(user);
-			Saves.Done(user, 105);
-			user.GetLevel("Level50").Stars = 0;
+			Saves.Done(user, 3);
+			user.HasAllLevels = true;
 			user.GetLevel("Bonus2").Locked = false;
 		});
 		Launch();
@@ -333,28 +332,20 @@ public class MapTests : World {
 	[Fact]
 	public void TheLanguageButtonCyclesTheLanguagesAndTextsSizesAndPricesFollow() {
 		Launch();
-		GameObject label = new GameObject("Label", typeof(RectTransform), typeof(Text), typeof(UITextRescaler));
-		label.GetComponent<UITextRescaler>().scaleToLanguage = new[] { new UITextRescaler.ScaleToLanguage { language = "de", fontSize = 30 } };
-		GameObject price = new GameObject("Price", typeof(RectTransform), typeof(Text));
-		PurchaseButtonView button = price.AddComponent<PurchaseButtonView>();
-		button.LocalizationKey = "Modal.UnlockLevel.UnlockButton";
-		button.ProductSKU = "pack";
-		button.DefaultPrice = "?";
-		Play("wait 0.1", "click LanguageButtonView LanguageButtonView.OnClick");
+		Assert.Equal("Unlock for 2,99 €", Text("ShopView/RemoveAdsButton/Text"));
+		Play("click LanguageButtonView LanguageButtonView.OnClick");
 		Assert.Equal("de", SaveManager.User.Language);
 		Assert.True(Commands.Find("LanguageButtonView/List/de").activeSelf);
 		Assert.False(Commands.Find("LanguageButtonView/List/en").activeSelf);
 		Assert.Equal("Spielen", Text("StartView/PlayButton/Text"));
-		Assert.Equal(30, label.GetComponent<Text>().fontSize);
-		Assert.Equal(string.Format(LanguageManager.Instance.GetTextValue("Modal.UnlockLevel.UnlockButton"), "?"), price.GetComponent<Text>().text);
-		Assert.NotEqual("Unlock for ?", price.GetComponent<Text>().text);
+		Assert.Equal(12, Find<Text>("StartView/PlayButton/Text").fontSize);
+		Assert.Equal("Freischalten für $2.99", Text("ShopView/RemoveAdsButton/Text"));
 
-		AndroidInAppPurchaseManager.Instance.Inventory.Products.Add(new GoogleProductTemplate { SKU = "pack", LocalizedPrice = "1,99 €" });
 		Play("click LanguageButtonView LanguageButtonView.OnClick");
 		Assert.Equal("en", SaveManager.User.Language);
 		Assert.Equal("Play", Text("StartView/PlayButton/Text"));
-		Assert.Equal(14, label.GetComponent<Text>().fontSize);
-		Assert.Equal("Unlock for 1,99 €", price.GetComponent<Text>().text);
+		Assert.Equal(14, Find<Text>("StartView/PlayButton/Text").fontSize);
+		Assert.Equal("Unlock for $2.99", Text("ShopView/RemoveAdsButton/Text"));
 	}
 
 	// Job 12
@@ -424,5 +415,14 @@ public class MapTests : World {
 				.Select(view => view.transform.Find("Text").GetComponent<Text>().text));
 		}
 		Assert.Equal(new[] { "First", "First", "Second", "Second", "Second", "Third", "Third", "" }, shown);
+	}
+
+	[Fact]
+	public void TheQueueGoesOnWhenASceneLoadRemovesTheToastShown() {
+		Launch();
+		NotificationManager.Instance.ShowNotification("First", NotificationStyle.SUCCESS);
+		NotificationManager.Instance.ShowNotification("Second", NotificationStyle.ERROR);
+		Play("load Map", "wait 0.2");
+		Assert.Contains("Notification: Second", Log);
 	}
 }

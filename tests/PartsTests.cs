@@ -128,25 +128,19 @@ public class PartsTests : LevelWorld {
 
 	[Fact]
 	public void ButtonsAndMapSpotsPlayTheirSounds() {
-		GameObject button = new GameObject("Button", typeof(RectTransform), typeof(Button), typeof(ButtonSFX));
-		GameObject spot = new GameObject("Spot", typeof(ScrollRect), typeof(MapSFX));
-		MapSFX sfx = spot.GetComponent<MapSFX>();
-		ScrollRect scroll = spot.GetComponent<ScrollRect>();
-		sfx.ScrollView = scroll;
-		sfx.SFXName = "waterfall";
-		sfx.Loop = true;
-		sfx.StartPlayingAt = 0.2f;
-		sfx.StopPlayingAt = 0.8f;
-		Engine.Step();
-		button.GetComponent<Button>().onClick.Invoke();
+		Saves.Write(Saves.OnMap);
+		Launch();
+		Find<Button>("Map/ScrollView/Content/MapLevel001").onClick.Invoke();
 		Assert.Contains("SoundManager: played tap", Log);
+		// The map's spot plays between 0.2 and 0.6 of its range (0.152 and 0.455 of the scroll).
+		ScrollRect scroll = Find<ScrollRect>("Map/ScrollView");
 		scroll.verticalNormalizedPosition = 0.1f;
-		sfx.PlaySFXOnAnimationEvent();
+		Find<MapSFX>("Map").PlaySFXOnAnimationEvent();
 		Assert.DoesNotContain("played waterfall", Log);
-		scroll.verticalNormalizedPosition = 0.5f;
-		scroll.verticalNormalizedPosition = 0.55f;
+		scroll.verticalNormalizedPosition = 0.3f;
+		scroll.verticalNormalizedPosition = 0.35f;
 		Assert.Equal(1, Count("played waterfall"));
-		scroll.verticalNormalizedPosition = 0.7f;
+		scroll.verticalNormalizedPosition = 0.5f;
 		Assert.Contains("SoundManager: stopped waterfall", Log);
 	}
 
@@ -154,10 +148,6 @@ public class PartsTests : LevelWorld {
 	public void AnObstacleRemovesASphereTouchingItWithItsBody() {
 		Open("Level1");
 		Play("tap Level1/Orbit1/Ring");
-		Spherical sphere = Spheres("Level1/Orbit1").Single();
-		GameObject body = Prefabs.Child(sphere.gameObject, "Body2D", typeof(CircleCollider2D));
-		body.tag = "Spherical2D";
-		body.transform.localPosition = Vector3.zero;
 		GameObject wall = new GameObject("Wall", typeof(CircleCollider2D), typeof(Obstacle));
 		wall.transform.position = new Vector3(0, -1.5f, 0);
 		Play("wait 2");

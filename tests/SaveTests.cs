@@ -117,6 +117,14 @@ public class SaveTests : World {
 	}
 
 	[Fact]
+	public void ASaveWithoutLevelsIsToppedUp() {
+		File.WriteAllText(Path.Combine(Engine.PersistentDataPath, "newuser"), "{\"Version\":\"4.0\",\"Coins\":4}");
+		Launch();
+		Assert.Equal(130, Saves.Read().Levels.Count);
+		Assert.Equal(4, SaveManager.User.Coins);
+	}
+
+	[Fact]
 	public void ResetUserSavesANewPlayer() {
 		Saves.Write(user => {
 			Saves.Done(user, 5);

@@ -98,8 +98,7 @@ public class OrbitTests : LevelWorld {
 	[Fact]
 	public void OnlyOneOrbitLivesAndASecondViewWaitsUntilTheFirstHasFinished() {
 		Launch();
-		GameObject first = new GameObject("Orbit"), second = new GameObject("Orbit2");
-		first.AddComponent<Orbit>();
+		GameObject first = GameObject.Find("Orbit"), second = new GameObject("Orbit2");
 		second.AddComponent<Orbit>();
 		Engine.Step();
 		Assert.True(second == null);

@@ -64,11 +64,9 @@ public class ShopTests : World {
 		Saves.Write(Saves.OnMap);
 		Launch();
 		Find<Text>("ShopView/Price5").text = "2 $";
-		AndroidInAppPurchaseManager.Instance.Inventory.Products.Add(new GoogleProductTemplate { SKU = Sku(0), LocalizedPrice = "0,99 €" });
-		AndroidInAppPurchaseManager.Instance.Inventory.Products.Add(new GoogleProductTemplate { SKU = Sku(4), LocalizedPrice = "1 $" });
+		AndroidInAppPurchaseManager.Instance.Inventory.GetProductDetails(Sku(4)).LocalizedPrice = "1 $";
 		Play("click ShopView ShopView.Show true", "wait 0.5");
-		Assert.Equal("0,99 €", Text("ShopView/Price1"));
-		Assert.Equal("", Text("ShopView/Price2"));
+		Assert.Equal("$0.99", Text("ShopView/Price1"));
 		Assert.Equal("2 $", Text("ShopView/Price5"));
 	}
 
@@ -106,7 +104,7 @@ public class ShopTests : World {
 
 	// Job 7
 	[Fact]
-	public void BuyingAllLevelsUnpaidFailsAndTheStoresOwnedPurchasesAreRestoredAtLoad() {
+	public void BuyingAllLevelsOpensThemOnlyWhenPaidAndTheStoresOwnedPurchasesAreRestoredAtLoad() {
 		Saves.Write(Saves.OnMap);
 		Launch();
 		string removeAds = Sku(4), coins = Sku(1);
@@ -118,7 +116,7 @@ public class ShopTests : World {
 		Restart();
 		AndroidInAppPurchaseManager.Instance.Inventory.Purchases.Add(new GooglePurchaseTemplate { SKU = removeAds });
 		Launch();
-		Play("click MapSceneManager MapSceneManager.RestorePurchases", "wait 0.3");
+		Play("wait 0.3");
 		Assert.True(Saves.Read().RemoveAds);
 		Assert.Equal(0, SaveManager.User.Coins);
 		Assert.DoesNotContain("Billing: consumed", Log);
@@ -130,6 +128,12 @@ public class ShopTests : World {
 		Play("wait 0.3");
 		Assert.Equal(100, Saves.Read().Coins);
 		Assert.Contains("Billing: consumed " + coins, Log);
+
+		// Paid, all levels open.
+		AndroidInAppPurchaseManager.MarkPaid(removeAds.Replace("removeads", "alllevels"));
+		Play("click MapSceneManager MapSceneManager.PurchaseLevels", "wait 0.2");
+		Assert.True(Saves.Read().HasAllLevels);
+		Assert.Equal(MapLevelState.UNLOCKED, Find<MapLevelView>("Map/ScrollView/Content/MapLevel050").Properties.State);
 	}
 
 	[Fact]

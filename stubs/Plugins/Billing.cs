@@ -1,4 +1,4 @@
-// Stand-in for the Google Play billing service of the native plug-in: the store loads with no products and no purchases; every purchase answers unpaid unless a test marked its SKU paid.
+// Stand-in for the Google Play billing service of the native plug-in: the store loads with no purchases and lists the products the host registered as its catalogue; every purchase answers unpaid unless a test marked its SKU paid.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -35,6 +35,7 @@ public class AndroidInventory {
 public class AndroidInAppPurchaseManager {
 	static AndroidInAppPurchaseManager instance;
 	static readonly List<string> paid = new List<string>();
+	static readonly List<GoogleProductTemplate> catalogue = new List<GoogleProductTemplate>();
 
 	public static event Action<BillingResult> ActionBillingSetupFinished;
 	public static event Action<BillingResult> ActionRetrieveProducsFinished;
@@ -60,12 +61,20 @@ public class AndroidInAppPurchaseManager {
 		paid.Add(sku);
 	}
 
+	/// <summary>A product of the store's catalogue, listed in Inventory.Products when the game asks for the products.</summary>
+	public static void RegisterProduct(GoogleProductTemplate product) {
+		catalogue.Add(product);
+	}
+
 	public void LoadStore() {
 		Engine.Later(() => ActionBillingSetupFinished?.Invoke(new BillingResult { isSuccess = true }));
 	}
 
 	public void RetrieveProducDetails() {
-		Engine.Later(() => ActionRetrieveProducsFinished?.Invoke(new BillingResult { isSuccess = true }));
+		Engine.Later(() => {
+			Inventory.Products.AddRange(catalogue.FindAll(p => Inventory.GetProductDetails(p.SKU) == null));
+			ActionRetrieveProducsFinished?.Invoke(new BillingResult { isSuccess = true });
+		});
 	}
 
 	public void Purchase(string SKU) {
