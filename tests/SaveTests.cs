@@ -9,7 +9,7 @@ using Xunit;
 /// The save file as the tests of launch, save and map prepare and read it.
 /// </summary>
 static class Saves {
-	static string FileName {
+	public static string FileName {
 		get { return Path.Combine(Engine.PersistentDataPath, "newuser"); }
 	}
 
@@ -118,7 +118,7 @@ public class SaveTests : World {
 
 	[Fact]
 	public void ASaveWithoutLevelsIsToppedUp() {
-		File.WriteAllText(Path.Combine(Engine.PersistentDataPath, "newuser"), "{\"Version\":\"4.0\",\"Coins\":4}");
+		File.WriteAllText(Saves.FileName, "{\"Version\":\"4.0\",\"Coins\":4}");
 		Launch();
 		Assert.Equal(130, Saves.Read().Levels.Count);
 		Assert.Equal(4, SaveManager.User.Coins);
