@@ -72,7 +72,9 @@ public class AndroidInAppPurchaseManager {
 
 	public void RetrieveProducDetails() {
 		Engine.Later(() => {
-			Inventory.Products.AddRange(catalogue.FindAll(p => Inventory.GetProductDetails(p.SKU) == null));
+			// Each store lists its own copies, as a store's answer is new each time.
+			Inventory.Products.AddRange(catalogue.FindAll(p => Inventory.GetProductDetails(p.SKU) == null)
+				.ConvertAll(p => new GoogleProductTemplate { SKU = p.SKU, Title = p.Title, Price = p.Price, LocalizedPrice = p.LocalizedPrice }));
 			ActionRetrieveProducsFinished?.Invoke(new BillingResult { isSuccess = true });
 		});
 	}
