@@ -210,8 +210,10 @@ public class ApplicationController : MonoBehaviour
 				yield return null;
 
 			GetComponent<AudioSource>().clip = audioLoader.GetAudioClip( false , false );
-			// Caches the downloaded bytes so the next launch can load from persistentDataPath.
-			File.WriteAllBytes(fileName, audioLoader.bytes);
+			// Caches the downloaded bytes so the next launch can load from persistentDataPath; the
+			// web player may not write local files.
+			if(!Application.isWebPlayer)
+				File.WriteAllBytes(fileName, audioLoader.bytes);
 		}
 
 		// PlayMusic is checked again because StopMusic may have run while the download was

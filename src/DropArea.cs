@@ -44,10 +44,10 @@ public class DropArea : MonoBehaviour, IEventListener {
 			SphericalEventType eventType = (SphericalEventType)(int)data["type"];
 			switch (eventType) {
 				
-			// A destroyed sphere sends no trigger exit, so its ID is removed here.
+			// A destroyed sphere sends no trigger exit, so every copy of its ID is removed here.
 			case SphericalEventType.DESTROYED:
 				var spherical = data["spherical"] as Spherical;
-				_objects.Remove( spherical.gameObject.GetInstanceID());
+				while(_objects.Remove( spherical.gameObject.GetInstanceID()));
 				break;
 			}
 			break;

@@ -498,7 +498,7 @@ public class GameController : MonoBehaviour, IEventListener
 		}
 		// The runtime override from GameStateManager is applied after the inspector override, so
 		// it wins when both are set.
-		if(!string.IsNullOrEmpty(GameStateManager.Instance.LevelOverride) && LevelOverride != "0")
+		if(!string.IsNullOrEmpty(GameStateManager.Instance.LevelOverride) && GameStateManager.Instance.LevelOverride != "0")
 		{
 			GameStateManager.Instance.Level = GameStateManager.Instance.LevelOverride;
 		}
@@ -534,7 +534,7 @@ public class GameController : MonoBehaviour, IEventListener
 			}
 		}
 		//ESC to back
-		if(Application.platform == RuntimePlatform.Android && Input.GetKey(KeyCode.Escape))
+		if(Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape))
 		{
 			string levelName = Path.GetFileName(Application.loadedLevelName);
 			if(levelName == "Game")
@@ -643,9 +643,7 @@ public class GameController : MonoBehaviour, IEventListener
 		else
 		{
 			_level = level.GetComponentInChildren<Level>();
-			// The Level component gets one more frame before loading is treated as failed. If it
-			// does turn up on that retry, orbitals and obstacles are not set up and StartLevel is
-			// not called.
+			// The Level component gets one more frame before loading is treated as failed.
 			if(_level == null)
 			{
 				yield return new WaitForEndOfFrame();
@@ -658,7 +656,7 @@ public class GameController : MonoBehaviour, IEventListener
 					GoToMap();
 				}
 			}
-			else
+			if(_level != null)
 			{
 				foreach(GameObject orbital in GameObject.FindGameObjectsWithTag("Orbital"))
 				{

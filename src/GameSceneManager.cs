@@ -436,6 +436,10 @@ public class GameSceneManager : MonoBehaviour, IEventListener
 
     public IEnumerator TakeSnapshot(int width, int height, string service)
     {
+        if (_gameTexture != null)
+        {
+            Destroy(_gameTexture);
+        }
         _gameTexture = null;
 
         yield return new WaitForEndOfFrame();

@@ -31,7 +31,7 @@ public class IAPNotificationView : BaseModalView, IEventListener
 
 			case "WatchVideoEvent":
 					
-					if (hashtable.ContainsKey("skipVideo") && (bool)hashtable["skipVideo"] || (hashtable.ContainsKey("multiplierVideo") && (bool)hashtable["multiplierVideo"]) || (hashtable.ContainsKey("unlockVideo") && (bool)hashtable["unlockVideo"]))
+					if (hashtable != null && (hashtable.ContainsKey("skipVideo") && (bool)hashtable["skipVideo"] || (hashtable.ContainsKey("multiplierVideo") && (bool)hashtable["multiplierVideo"]) || (hashtable.ContainsKey("unlockVideo") && (bool)hashtable["unlockVideo"])))
 					{
 						return true;
 					}

@@ -104,7 +104,7 @@ public class LevelFailedView : MonoBehaviour, IEventListener
                                 break;
                         }
                         
-                        TextCoinsBalance.text = "" + SaveManager.User.Coins;
+                        TextCoinsBalance.text = "" + (SaveManager.User.Coins + addedCoins);
                     }
 
                 break;
@@ -127,12 +127,12 @@ public class LevelFailedView : MonoBehaviour, IEventListener
                                         EventManager.instance.TriggerEvent(skippedEvent);
                                         
                                         _modal.Hide(true);
-                                        
-                                        SetActivityIndicator(false);
                                     }
 
                                 break;
                         }
+
+                        SetActivityIndicator(false);
                     }
 
                 break;
@@ -167,7 +167,7 @@ public class LevelFailedView : MonoBehaviour, IEventListener
                     ButtonGroupSkip.gameObject.SetActive(false);
                     ButtonGroupSkipAndVideo.gameObject.SetActive(true);
                     
-                    BackgroundImg.sprite = BackgroundSpriteWithSkip;
+                    BackgroundImg.sprite = BackgroundSpriteWithSkipAndVideo;
                 }
                 else
                 {
@@ -222,7 +222,7 @@ public class LevelFailedView : MonoBehaviour, IEventListener
                     ButtonGroupSkip.gameObject.SetActive(false);
                     ButtonGroupSkipAndVideo.gameObject.SetActive(true);
                     
-                    BackgroundImg.sprite = BackgroundSpriteWithSkip;
+                    BackgroundImg.sprite = BackgroundSpriteWithSkipAndVideo;
                 }
                 else
                 {

@@ -35,6 +35,12 @@ public class MapSFX : MonoBehaviour
 
 	public void PlaySFX()
 	{
+		// A looping sound still playing is stopped first, so that its source is not lost.
+		if(Loop)
+		{
+			StopSFX ();
+		}
+
 		// We ignore ducking as we do not want to duck background sounds
 
 		_as = SoundManager.PlaySFX( SFXName, Loop, 0, Volume, float.MaxValue , default(Vector3), null, SoundDuckingSetting.DoNotDuck, 0f, 1.0f);
@@ -90,6 +96,7 @@ public class MapSFX : MonoBehaviour
 
 	void OnDestroy()
 	{
+		ScrollView.onValueChanged.RemoveListener(OnScroll);
 		StopSFX ();
 	}
 }

@@ -716,7 +716,7 @@ public class MapSceneManager : MonoBehaviour, IEventListener
 					}
 
 					TextCoins.text = string.Empty;
-					for (int i = 0; i < 3 - (SaveManager.User.Coins.ToString().Length - 1); i++)
+					for (int i = 0; i < 3 - ((SaveManager.User.Coins + coins).ToString().Length - 1); i++)
 					{
 						TextCoins.text += " ";
 					}
@@ -740,7 +740,7 @@ public class MapSceneManager : MonoBehaviour, IEventListener
 							else
 							{
 								TextCoins.text = string.Empty;
-								for (int i = 0; i < 3 - (SaveManager.User.Coins.ToString().Length - 1); i++)
+								for (int i = 0; i < 3 - ((SaveManager.User.Coins + 5).ToString().Length - 1); i++)
 								{
 									TextCoins.text += " ";
 								}

@@ -37,9 +37,8 @@ public class ShopView : BaseModalView, IEventListener
 				break;
 			case "WatchVideoEvent":
 				// Skip-level and multiplier videos belong to other views and are ignored here.
-				// data is read before the null check below, so a null payload throws on this line.
-				if((data.ContainsKey("skipVideo") && (bool)data["skipVideo"]) || 
-					(data.ContainsKey("multiplierVideo") && (bool)data["multiplierVideo"]))
+				if(data != null && ((data.ContainsKey("skipVideo") && (bool)data["skipVideo"]) || 
+					(data.ContainsKey("multiplierVideo") && (bool)data["multiplierVideo"])))
 				{
 					return true;
 				}

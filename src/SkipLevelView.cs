@@ -61,8 +61,7 @@ public class SkipLevelView : MonoBehaviour, IEventListener
 				break;
 				
 			case "WatchVideoEvent":
-				// data is read before its null check, so a null payload throws here.
-				if(data.ContainsKey("skipVideo") && (bool)data["skipVideo"])
+				if(data != null && data.ContainsKey("skipVideo") && (bool)data["skipVideo"])
 				{
 					return true;
 				}

@@ -41,17 +41,18 @@ public class UnlockLevelView : BaseModalView, IEventListener
 								if (unlockVideo)
 								{
 									StartCoroutine(UnlockLevel(_level.ID));
-									SetActivityIndicator(false);
 								}
 							}
 							break;
 					}
+
+					SetActivityIndicator(false);
 				}
 				break;
 			case "RewardEvent":
 				Logger.Info("UnlockLevelView: Reward event.");
 
-				if (data != null)
+				if (data != null && _isActive)
 				{
 					// All three keys must be present as strings. A missing key reads as null and
 					// the logging below would throw.
@@ -74,7 +75,7 @@ public class UnlockLevelView : BaseModalView, IEventListener
 							break;
 						default:
 							// For any other result, a UnityAds reward id is retried as an offer,
-							// while every other network unlocks the level whatever the reward.
+							// while every other network unlocks the level for an "UnlockLevel" reward.
 							switch (adNetwork)
 							{
 								case "UnityAds":
@@ -88,7 +89,10 @@ public class UnlockLevelView : BaseModalView, IEventListener
 									break;
 								default:
 									/* If the reward is a Free Level */
-									StartCoroutine(UnlockLevel(_level.ID));
+									if (!string.IsNullOrEmpty(reward) && (reward == "UnlockLevel"))
+									{
+										StartCoroutine(UnlockLevel(_level.ID));
+									}
 									break;
 							}
 							break;

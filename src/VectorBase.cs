@@ -59,13 +59,15 @@ public class VectorBase : MonoBehaviour {
 	private float dist;
 
 	#region VectorBase Methods
-	/// <summary>
-	/// Runs in the constructor, so widths follow the screen size at creation time; the larger ratio
-	/// wins, e.g. 640x960 gives factor 2 and width 6.
-	/// </summary>
 	public VectorBase() {
 		shapeState = state;
+	}
 
+	/// <summary>
+	/// Widths follow the screen size at creation time; the larger ratio wins, e.g. 640x960 gives
+	/// factor 2 and width 6.
+	/// </summary>
+	private void Awake() {
 		float ww = Screen.width / 320f;
 		float hh = Screen.height / 480f;
 
@@ -152,12 +154,12 @@ public class VectorBase : MonoBehaviour {
 		// The sign of speed sets the scroll direction; dist wraps by one so the offset stays near
 		// the range 0 to 1.
 		if (speed < 0) {
-			if(dist<0)
-				dist+=1;
-			dist = dist + doIt();
-		} else {
 			if(dist>1)
 				dist-=1;
+			dist = dist + doIt();
+		} else {
+			if(dist<0)
+				dist+=1;
 			dist = dist - doIt();
 		}
 		

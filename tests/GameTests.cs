@@ -47,6 +47,13 @@ static class TestLevels {
 			spline.DestinationPosition = new Vector3(0, 3, 0);
 			spline.Curve = new AnimationCurve(new Keyframe(0, 0.05f), new Keyframe(1, 0.05f));
 		});
+		// Its settings turn up two frames after its orbit.
+		Engine.RegisterScene("Level19", () => {
+			GameObject root = new GameObject("Level19");
+			root.tag = "Level";
+			Levels.Orbit(root.transform, "Orbit1", SplineType.CIRCLE, ShapeDirection.UP, 1.5f, 2f);
+			Engine.Later(() => Engine.Later(() => root.AddComponent<Level>().SphereCount = 1));
+		});
 	}
 
 	static void Block(Transform level, Vector3 at) {
@@ -113,6 +120,11 @@ public abstract class LevelWorld : World {
 	protected void NoExceptions() {
 		Assert.DoesNotContain("Exception", Log);
 	}
+
+	/// <summary>The device's activity indicator was started last, not stopped.</summary>
+	protected bool Spinning {
+		get { return Log.LastIndexOf("activity indicator on") > Log.LastIndexOf("activity indicator off"); }
+	}
 }
 
 /// <summary>Hears one event name of the loaded scene and keeps the data of the last one.</summary>
@@ -150,6 +162,11 @@ public class GameTests : LevelWorld {
 		Assert.Contains("Notification: The level could not be loaded.", Log);
 		Assert.NotNull(GameObject.Find("MapSceneManager"));
 		Assert.Null(GameObject.Find("_GameController"));
+
+		// A level whose settings are found on the retry starts as well.
+		Enter("Level19");
+		Assert.Equal(GameState.STARTED, State);
+		Assert.NotNull(Find<DropPoint>("Level19/Orbit1/DropPoint"));
 	}
 
 	[Fact]
@@ -292,6 +309,20 @@ public class GameTests : LevelWorld {
 	}
 
 	[Fact]
+	public void ASphereDestroyedInsideTheDropAreaFreesItHoweverOftenItEntered() {
+		Open("Level2");
+		Play("tap Level2/Orbit1/Ring", "hold Level2/Orbit1/Spherical");
+		Spherical sphere = Spheres("Level2/Orbit1").Single();
+		// Held back in the area with a second collider, the sphere is heard entering twice.
+		sphere.transform.position = Commands.Find("Level2/Orbit1/DropArea").transform.position;
+		sphere.gameObject.AddComponent<SphereCollider>();
+		Play("wait 0.1");
+		sphere.DestroySphere();
+		Play("wait 1");
+		Assert.True(Find<DropArea>("Level2/Orbit1/DropArea").CanDrop());
+	}
+
+	[Fact]
 	public void WithoutSpheresToCompleteEveryOrbitMustBeFullAndEachSphereOrbited() {
 		Open("Level13");
 		Play("tap Level13/Orbit1/Ring", "wait 0.5", "tap Level13/Orbit2/Ring", "wait 4");
@@ -393,6 +424,15 @@ public class GameTests : LevelWorld {
 		Open("Level11");
 		Play("tap Level11/Orbit1/Ring", "wait 1.5", "tap Level11/Orbit1/Ring", "wait 1.5", "tap Level11/Orbit1/Ring", "wait 2");
 		Assert.True(Commands.Find("LevelFailedView/SkipAndVideoGroup").activeSelf);
+		// A video closed early skips nothing, and the indicator stops.
+		Find<LevelFailedView>("LevelFailedView").WatchVideoAds();
+		Assert.True(Spinning);
+		RewardAdsManager.Instance.OnMBEResultReceived("CLOSE_ABORTED");
+		Engine.Step();
+		Assert.False(Spinning);
+		Assert.Equal(GameState.FAILED, State);
+		Play("wait 0.5");
+		RewardAdsManager.Instance.OnSPBrandEngageResponseReceived(true);
 		Play("click LevelFailedView LevelFailedView.WatchVideoAds", "wait 1");
 		Assert.Equal("Level 11 skipped", Text("LevelSkippedView/Title"));
 		Assert.Equal(3, Saved("Level11").Stars);

@@ -140,8 +140,11 @@ public class PartsTests : LevelWorld {
 		scroll.verticalNormalizedPosition = 0.3f;
 		scroll.verticalNormalizedPosition = 0.35f;
 		Assert.Equal(1, Count("played waterfall"));
+		Find<MapSFX>("Map").PlaySFXOnAnimationEvent();
 		scroll.verticalNormalizedPosition = 0.5f;
 		Assert.Contains("SoundManager: stopped waterfall", Log);
+		Engine.Step();
+		Assert.Null(GameObject.Find("SFX waterfall"));
 	}
 
 	[Fact]

@@ -18,7 +18,8 @@ namespace UnityEngine {
 		internal static readonly List<Component> colliders = new List<Component>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<(MonoBehaviour owner, string name, double at)> invokes = new List<(MonoBehaviour, string, double)>();
-		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+		/// <summary>Each held key with the first frame that sees it down.</summary>
+		internal static readonly Dictionary<KeyCode, int> keys = new Dictionary<KeyCode, int>();
 		static readonly List<MonoBehaviour> scripts = new List<MonoBehaviour>(), startQueue = new List<MonoBehaviour>(), pendingAwake = new List<MonoBehaviour>();
 		static readonly List<(int frame, Action action)> later = new List<(int, Action)>();
 		static readonly List<Func<bool>> ticks = new List<Func<bool>>();
@@ -63,7 +64,7 @@ namespace UnityEngine {
 		}
 
 		public static void PressKey(KeyCode key) {
-			keys.Add(key);
+			if (!keys.ContainsKey(key)) keys.Add(key, FrameCount + 1);
 		}
 
 		public static void ReleaseKey(KeyCode key) {

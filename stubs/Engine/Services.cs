@@ -49,7 +49,12 @@ namespace UnityEngine {
 	public static class Input {
 		/// <summary>True while the host holds the key (Engine.PressKey).</summary>
 		public static bool GetKey(KeyCode key) {
-			return Engine.keys.Contains(key);
+			return Engine.keys.ContainsKey(key);
+		}
+
+		/// <summary>True in the first frame the key is held.</summary>
+		public static bool GetKeyDown(KeyCode key) {
+			return Engine.keys.TryGetValue(key, out int frame) && frame == Engine.FrameCount;
 		}
 	}
 
@@ -74,9 +79,11 @@ namespace UnityEngine {
 		}
 
 		public static void StartActivityIndicator() {
+			Debug.Log("Handheld: activity indicator on");
 		}
 
 		public static void StopActivityIndicator() {
+			Debug.Log("Handheld: activity indicator off");
 		}
 	}
 

@@ -25,6 +25,10 @@ namespace UnityEngine.Events {
 			calls.Add(call);
 		}
 
+		public void RemoveListener(UnityAction<T0> call) {
+			calls.Remove(call);
+		}
+
 		public void Invoke(T0 arg0) {
 			foreach (var call in calls.ToArray()) call(arg0);
 		}
