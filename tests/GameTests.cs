@@ -313,13 +313,14 @@ public class GameTests : LevelWorld {
 		Open("Level2");
 		Play("tap Level2/Orbit1/Ring", "hold Level2/Orbit1/Spherical");
 		Spherical sphere = Spheres("Level2/Orbit1").Single();
+		DropArea area = Find<DropArea>("Level2/Orbit1/DropArea");
 		// Held back in the area with a second collider, the sphere is heard entering twice.
-		sphere.transform.position = Commands.Find("Level2/Orbit1/DropArea").transform.position;
+		sphere.transform.position = area.transform.position;
 		sphere.gameObject.AddComponent<SphereCollider>();
 		Play("wait 0.1");
 		sphere.DestroySphere();
 		Play("wait 1");
-		Assert.True(Find<DropArea>("Level2/Orbit1/DropArea").CanDrop());
+		Assert.True(area.CanDrop());
 	}
 
 	[Fact]

@@ -64,7 +64,7 @@ namespace UnityEngine {
 		}
 
 		public static void PressKey(KeyCode key) {
-			if (!keys.ContainsKey(key)) keys.Add(key, FrameCount + 1);
+			keys.TryAdd(key, FrameCount + 1);
 		}
 
 		public static void ReleaseKey(KeyCode key) {
